@@ -1,0 +1,104 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Navigation;
+using Microsoft.Phone.Controls;
+using System.Net;
+using System.Collections.ObjectModel;
+using System.Windows.Threading;
+
+using System.Xml.XPath;
+using Coding4Fun.Phone.Controls;
+
+
+using WinDou.Model;
+
+using HtmlAgilityPack;
+using WinDou.userControl;
+namespace WinDou.WinDou
+{
+    public partial class reviewsPage : PhoneApplicationPage
+    {
+        /// <summary>
+        /// Items bound to the reviewsReviews list box; each Add shows a new comment row.
+        /// </summary>
+        public ObservableCollection<reviewsReviews> reviewss { get; set; }
+
+
+        private String reviewID = "";
+        private String rate = "";
+        private String author1 = "";
+        private String title1 = "";
+
+        private UCProgress gProgress = null;
+        public reviewsPage()
+        {
+            InitializeComponent();
+            gProgress = new UCProgress();
+            reviewss = new ObservableCollection<reviewsReviews>();
+
+            // The list box and the model class share the name reviewsReviews; here it means the
+            // XAML control.
+            reviewsReviews.ItemsSource = reviewss;
+ 
+        }
+
+        protected override void OnNavigatedTo(NavigationEventArgs e)
+        {
+            // Both query keys must be present; the indexer throws if either is missing.
+            reviewID = this.NavigationContext.QueryString["reviewID"];
+            title1 = this.NavigationContext.QueryString["title"];
+
+
+            gProgress.ShowProgress();
+            getReview();
+            reviewsContext.Header = title1;
+        }
+
+        private void getReview()
+        {
+            var web = new WebClient();
+            web.DownloadStringAsync(new Uri("http://movie.douban.com/review/" + reviewID + "/"));
+            // The handler is attached after the request starts; this relies on the completion
+            // being raised later on the UI thread.
+            web.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClenet_DownloadStringCompleted);
+        }
+
+        private void webClenet_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
+        {
+            string reviewHTML = e.Result;
+            HtmlDocument htmlDocment = new HtmlDocument();
+            htmlDocment.LoadHtml(reviewHTML);
+            // Review text is the first span inside the element with id link-report.
+            HtmlNode review = htmlDocment.GetElementbyId("link-report");
+            reviewsTextBlock.Text = review.SelectSingleNode(".//span").InnerText;
+            gProgress.HideProgress();
+
+            HtmlNode comments = htmlDocment.GetElementbyId("comments");
+            HtmlNodeCollection commentsCollection = comments.SelectNodes(".//div[@class='comment-item']");
+            // A page with no comment items yields null, so the list stays empty.
+            if (commentsCollection == null)
+            {
+                return;
+            }
+
+            foreach (HtmlNode comment in commentsCollection)
+            {
+                reviewsReviews reviewss1 = new reviewsReviews();
+                String time = comment.SelectSingleNode(".//span").InnerText;
+                reviewss1.time = time;
+                
+                // Takes all text of the comment node, then strips the time and literal nbsp
+                // entities from it.
+                String saying = comment.SelectSingleNode(".//.").InnerText;
+                saying = saying.Replace(time, "");
+                saying = saying.Replace(@"&nbsp;", "");
+                
+                
+                reviewss1.saying = saying;
+                reviewss.Add(reviewss1);
+            }                 
+        }
+
+    }
+}
