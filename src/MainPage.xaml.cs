@@ -104,10 +104,10 @@ namespace WinDou
 
                         BitmapImage img = new BitmapImage();
                         ImageBrush image = new ImageBrush();
-                        ImageCacher imageCacher = new ImageCacher();
+                        SingleImageCacher imageCacher = new SingleImageCacher();
                         // The icon is loaded through ImageCacher with the stored icon URL and the
                         // key "icon", then used as the button background.
-                        img = imageCacher.tryGetCachedImage(settings["UserIcon"] as string, "icon");
+                        img = imageCacher.tryGetImageUrl(settings["UserIcon"] as string, "icon");
                         image.ImageSource = img;
                         myDoubanButton.Background = image;
                     }

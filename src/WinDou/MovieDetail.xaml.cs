@@ -89,7 +89,7 @@ namespace WinDou.WinDou
             // will not match the request.
             OAuthHeader oauth = new OAuthHeader("http://api.douban.com/collection/" + collectionID, "GET");
             RestSharp.RestClient client = new RestSharp.RestClient();
-            client.BaseUrl = "http://api.douban.com";
+            client.BaseUrl = new Uri("http://api.douban.com");
             var request = new RestRequest("/collection/" + collectionID, Method.GET);
             request.AddHeader("Authorization", oauth.getHeader());
 
@@ -192,7 +192,7 @@ namespace WinDou.WinDou
             OAuthHeader oauth = new OAuthHeader("http://api.douban.com/movie/subject/" + movieID, "GET");
             OAuthHeader oauth2 = new OAuthHeader("http://api.douban.com" + oauth, "GET");
             RestSharp.RestClient client = new RestSharp.RestClient();
-            client.BaseUrl = "http://api.douban.com";
+            client.BaseUrl = new Uri("http://api.douban.com");
             var request = new RestRequest("/movie/subject/" + movieID, Method.GET);
             //根据有无access_token判断是否需要验证  
             if (settings.Contains("accessToken"))
@@ -330,7 +330,7 @@ namespace WinDou.WinDou
         {
             string URI = "/movie/subject/" + movieID + "/reviews";
             RestSharp.RestClient client = new RestSharp.RestClient();
-            client.BaseUrl = "http://api.douban.com";
+            client.BaseUrl = new Uri("http://api.douban.com");
             var request = new RestRequest(URI, Method.GET);
             // start-index is 1-based. Each page asks for Maxresults (12) items.
             request.AddParameter("start-index", Startindex);
@@ -452,6 +452,23 @@ namespace WinDou.WinDou
             List<T> visualCollection = new List<T>();
             GetVisualChildCollection<T>(parent as DependencyObject, visualCollection);
             return visualCollection;
+        }
+
+        /// <summary>
+        /// 递归收集布局内所有该类型的控件
+        /// </summary>
+        private static void GetVisualChildCollection<T>(DependencyObject parent, List<T> visualCollection) where T : UIElement
+        {
+            int count = VisualTreeHelper.GetChildrenCount(parent);
+            for (int i = 0; i < count; i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                if (child is T)
+                {
+                    visualCollection.Add(child as T);
+                }
+                GetVisualChildCollection(child, visualCollection);
+            }
         }
 
         private void verticalScrollBar_ValueChanged(object sender, System.Windows.RoutedEventArgs e)

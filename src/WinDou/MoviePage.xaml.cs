@@ -199,7 +199,7 @@ namespace WinDou.WinDou
             // match the request.
             OAuthHeader oauth = new OAuthHeader(string.Format("http://api.douban.com/people/{0}/collection?cat=movie&status=watched&start-index={1}&max-results={2}", ID,watchedMovieStartindex,MovieMaxresults), "GET");
             RestClient client = new RestClient();
-            client.BaseUrl = "http://api.douban.com";
+            client.BaseUrl = new Uri("http://api.douban.com");
             var request = new RestRequest
             {
                 Resource = "/people/" + ID + "/collection",
@@ -385,7 +385,7 @@ namespace WinDou.WinDou
             // The signed URL must match the request built below, with status=wish.
             OAuthHeader oauth = new OAuthHeader(string.Format("http://api.douban.com/people/{0}/collection?cat=movie&status=wish&start-index={1}&max-results={2}", ID,wishMovieStartindex,MovieMaxresults), "GET");
             RestClient client = new RestClient();
-            client.BaseUrl = "http://api.douban.com";
+            client.BaseUrl = new Uri("http://api.douban.com");
             var request = new RestRequest
             {
                 Resource = "/people/" + ID + "/collection",
@@ -520,7 +520,7 @@ namespace WinDou.WinDou
             // The signed URL must match the request built below, with status=watching.
             OAuthHeader oauth = new OAuthHeader(string.Format("http://api.douban.com/people/{0}/collection?cat=movie&status=watching&start-index={1}&max-results={2}", ID, watchingMovieStartindex, MovieMaxresults), "GET");
             RestClient client = new RestClient();
-            client.BaseUrl = "http://api.douban.com";
+            client.BaseUrl = new Uri("http://api.douban.com");
             var request = new RestRequest
             {
                 Resource = "/people/" + ID + "/collection",
@@ -862,6 +862,23 @@ namespace WinDou.WinDou
             List<T> visualCollection = new List<T>();
             GetVisualChildCollection(parent as DependencyObject, visualCollection);
             return visualCollection;
+        }
+
+        /// <summary>
+        /// 递归收集布局内所有该类型的控件
+        /// </summary>
+        private static void GetVisualChildCollection<T>(DependencyObject parent, List<T> visualCollection) where T : UIElement
+        {
+            int count = VisualTreeHelper.GetChildrenCount(parent);
+            for (int i = 0; i < count; i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                if (child is T)
+                {
+                    visualCollection.Add(child as T);
+                }
+                GetVisualChildCollection(child, visualCollection);
+            }
         }
         
         private void watchedListbox_SelectionChanged(object sender, SelectionChangedEventArgs e)

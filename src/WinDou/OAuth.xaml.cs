@@ -11,7 +11,6 @@ using Microsoft.Phone.Controls;
 using WinDou.OAuth;
 using System.IO;
 using System.IO.IsolatedStorage;
-using WinDou.manager;
 using WinDou.userControl;
 using Coding4Fun.Phone.Controls;
 using System.Security.Cryptography;
@@ -156,7 +155,7 @@ namespace WinDou.WinDou
             string responseBody ="";
            
             var client = new RestSharp.RestClient();
-            client.BaseUrl = "http://www.douban.com";
+            client.BaseUrl = new Uri("http://www.douban.com");
             var request = new RestRequest(parameters.ToString(), Method.GET);       
             client.ExecuteAsync(request, response =>     
             {         
@@ -197,7 +196,7 @@ namespace WinDou.WinDou
         {
             OAuthHeader _OAuthHeader = new OAuthHeader("http://api.douban.com/people/" + "%40me", "GET");  
             var client = new RestSharp.RestClient();
-            client.BaseUrl = "http://api.douban.com";
+            client.BaseUrl = new Uri("http://api.douban.com");
 
             var request2 = new RestRequest("/people/" + "@me", Method.GET);
             request2.AddHeader("Authorization", _OAuthHeader.getHeader());            
@@ -277,7 +276,7 @@ namespace WinDou.WinDou
             parameters.AppendFormat("oauth_token={0}&", requestToken);        
             string responseBody = "";      
             var client = new RestSharp.RestClient();
-            client.BaseUrl = "http://www.douban.com";
+            client.BaseUrl = new Uri("http://www.douban.com");
             var request = new RestRequest(parameters.ToString(), Method.GET);    
             client.ExecuteAsync(request, response =>
             {            

@@ -257,6 +257,23 @@ namespace WinDou.WinDou
             return visualCollection;
         }
 
+        /// <summary>
+        /// 递归收集布局内所有该类型的控件
+        /// </summary>
+        private static void GetVisualChildCollection<T>(DependencyObject parent, List<T> visualCollection) where T : UIElement
+        {
+            int count = VisualTreeHelper.GetChildrenCount(parent);
+            for (int i = 0; i < count; i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                if (child is T)
+                {
+                    visualCollection.Add(child as T);
+                }
+                GetVisualChildCollection(child, visualCollection);
+            }
+        }
+
         private void verticalScrollBar_ValueChanged(object sender, RoutedEventArgs e)
         {
 

@@ -40,7 +40,7 @@ namespace WinDou.WinDou
             OAuthHeader oauth = new OAuthHeader("http://api.douban.com/note/" + noteID, "GET");
             RestClient restClient = new RestClient
             {
-                BaseUrl = "http://api.douban.com"
+                BaseUrl = new Uri("http://api.douban.com")
             };
 
             RestRequest restRequest = new RestRequest("/note/" + noteID, Method.GET);
@@ -114,7 +114,7 @@ namespace WinDou.WinDou
             OAuthHeader oauth = new OAuthHeader("http://api.douban.com/note/" + noteID, "DELETE");
             RestClient restClient = new RestClient
             {
-                BaseUrl = "http://api.douban.com"
+                BaseUrl = new Uri("http://api.douban.com")
             };
 
             RestRequest restRequest = new RestRequest("/note/" + noteID, Method.DELETE);

@@ -115,7 +115,7 @@ namespace WinDou.WinDou
 
 
          var client = new RestClient();
-         client.BaseUrl = "http://api.douban.com";
+         client.BaseUrl = new Uri("http://api.douban.com");
 
          RestRequest resq = new RestRequest();
          resq.Resource = "/people/" + id + "/notes";
@@ -259,6 +259,23 @@ namespace WinDou.WinDou
          return visualCollection;
       }
 
+      /// <summary>
+      /// 递归收集布局内所有该类型的控件
+      /// </summary>
+      private static void GetVisualChildCollection<T>(DependencyObject parent, List<T> visualCollection) where T : UIElement
+      {
+         int count = VisualTreeHelper.GetChildrenCount(parent);
+         for (int i = 0; i < count; i++)
+         {
+            DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+            if (child is T)
+            {
+               visualCollection.Add(child as T);
+            }
+            GetVisualChildCollection(child, visualCollection);
+         }
+      }
+
 
       private void diaryListbox_SelectionChanged(object sender, SelectionChangedEventArgs e)
       {
@@ -317,7 +334,7 @@ namespace WinDou.WinDou
          var auth = new OAuthHeader("http://api.douban.com/note/"+noteID, "DELETE");
 
          var client = new RestClient();
-         client.BaseUrl = "http://api.douban.com";
+         client.BaseUrl = new Uri("http://api.douban.com");
 
          var resq = new RestRequest();
          resq.Resource = "/note/" + noteID;

@@ -92,7 +92,7 @@ namespace WinDou.WinDou {
             string url = "http://api.douban.com/doumail/inbox?start-index=" + startIndex + "&max-results=" + maxResults;
             OAuthHeader oauth = new OAuthHeader(url, "GET");
             var client = new RestClient();
-            client.BaseUrl = "http://api.douban.com";
+            client.BaseUrl = new Uri("http://api.douban.com");
             RestRequest request = new RestRequest("/doumail/inbox", Method.GET);
             request.AddHeader("Authorization", oauth.getHeader());
             request.AddParameter("start-index", startIndex);
@@ -116,7 +116,7 @@ namespace WinDou.WinDou {
             string url = "http://api.douban.com/doumail/outbox?start-index=" + startIndex + "&max-results=" + maxResults;
             OAuthHeader oauth = new OAuthHeader(url, "GET");
             var client = new RestClient();
-            client.BaseUrl = "http://api.douban.com";
+            client.BaseUrl = new Uri("http://api.douban.com");
             RestRequest request = new RestRequest("/doumail/outbox", Method.GET);
             request.AddHeader("Authorization", oauth.getHeader());
             request.AddParameter("start-index", startIndex);
@@ -264,6 +264,20 @@ namespace WinDou.WinDou {
             List<T> visualCollection = new List<T>();
             GetVisualChildCollection(parent as DependencyObject, visualCollection);
             return visualCollection;
+        }
+
+        /// <summary>
+        /// 递归收集布局内所有该类型的控件
+        /// </summary>
+        private static void GetVisualChildCollection<T>(DependencyObject parent, List<T> visualCollection) where T : UIElement {
+            int count = VisualTreeHelper.GetChildrenCount(parent);
+            for(int i = 0; i < count; i++) {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                if(child is T) {
+                    visualCollection.Add(child as T);
+                }
+                GetVisualChildCollection(child, visualCollection);
+            }
         }
         private void inBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             // SelectedIndex is -1 when the selection is cleared, and nothing is opened then.

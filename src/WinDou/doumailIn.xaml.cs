@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
-using WinDou.Resources;
 using System.Xml.Linq;
 using System.Windows.Media.Imaging;
 using WinDou.OAuth;
@@ -47,7 +46,7 @@ namespace WinDou.WinDou
 
             RestClient apiClient = new RestClient();
 
-            apiClient.BaseUrl = "http://api.douban.com";
+            apiClient.BaseUrl = new Uri("http://api.douban.com");
             RestRequest request = new RestRequest("/doumail/" + doumailID,Method.GET);
 
             request.AddHeader("Authorization", token_oauth.getHeader());
@@ -165,7 +164,7 @@ namespace WinDou.WinDou
 
             RestClient apiClient = new RestClient();
 
-            apiClient.BaseUrl = "http://api.douban.com";
+            apiClient.BaseUrl = new Uri("http://api.douban.com");
             RestRequest request = new RestRequest("/doumail/" + doumailID, Method.DELETE);
 
             request.AddHeader("Authorization", token_oauth.getHeader());

@@ -42,7 +42,7 @@ namespace WinDou.WinDou
         private void getMailContext()
         {
             var OAuth = new OAuthHeader("http://api.douban.com/doumail/" + doumailID, "GET");
-            var client = new RestClient { BaseUrl = "http://api.douban.com" };
+            var client = new RestClient { BaseUrl = new Uri("http://api.douban.com") };
             var request = new RestRequest("/doumail/" + doumailID, Method.GET);
             request.AddHeader("Authorization", OAuth.getHeader());
             // The callback runs when the response arrives; the parsed values are written straight
@@ -123,7 +123,7 @@ namespace WinDou.WinDou
         {
             //删除豆邮
             var OAuth = new OAuthHeader("http://api.douban.com/doumail/" + doumailID, "DELETE");
-            var client = new RestClient { BaseUrl = "http://api.douban.com" };
+            var client = new RestClient { BaseUrl = new Uri("http://api.douban.com") };
             var request = new RestRequest("/doumail/" + doumailID, Method.DELETE);
             request.AddHeader("Authorization", OAuth.getHeader());
             // The toast reports success whatever the response holds, and the page goes back at

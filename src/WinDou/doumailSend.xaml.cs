@@ -57,7 +57,7 @@ namespace WinDou.WinDou
 
             RestClient apiClient = new RestClient();
 
-            apiClient.BaseUrl = "http://api.douban.com";
+            apiClient.BaseUrl = new Uri("http://api.douban.com");
             RestRequest request = new RestRequest("/doumail", Method.POST);
             request.RequestFormat = DataFormat.Xml;
             request.AddHeader("Authorization", token_oauth.getHeader());

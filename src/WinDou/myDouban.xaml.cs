@@ -140,8 +140,8 @@ namespace WinDou.WinDou
             var mine = new BitmapImage();
             var imagebrush = new ImageBrush();
 
-            var imChcher = new ImageCacher();
-            mine = imChcher.tryGetCachedImage(settings["UserIcon"] as string, "icon");
+            var imChcher = new SingleImageCacher();
+            mine = imChcher.tryGetImageUrl(settings["UserIcon"] as string, "icon");
             image1.Source = mine;
 
             uidTextBlock.Text = settings["uid"] as string;
@@ -165,7 +165,7 @@ namespace WinDou.WinDou
             string resoure = "/people/" + uid + "/contacts";
 
             var OAuth = new OAuthHeader("http://api.douban.com/" + uid + string.Format("?start-index={0}&max-results=" + watchListStartindex, watchListMaxresults), "GET");
-            var client = new RestClient { BaseUrl = "http://api.douban.com" };
+            var client = new RestClient { BaseUrl = new Uri("http://api.douban.com") };
             var request = new RestRequest(resoure, Method.GET);
             request.AddParameter("start-index", watchListStartindex);
             request.AddParameter("max-results", watchListMaxresults);
@@ -265,6 +265,23 @@ namespace WinDou.WinDou
             List<T> visualCollection = new List<T>();
             GetVisualChildCollection<T>(parent as DependencyObject, visualCollection);
             return visualCollection;
+        }
+
+        /// <summary>
+        /// 递归收集布局内所有该类型的控件
+        /// </summary>
+        private static void GetVisualChildCollection<T>(DependencyObject parent, List<T> visualCollection) where T : UIElement
+        {
+            int count = VisualTreeHelper.GetChildrenCount(parent);
+            for (int i = 0; i < count; i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                if (child is T)
+                {
+                    visualCollection.Add(child as T);
+                }
+                GetVisualChildCollection(child, visualCollection);
+            }
         }
 
         /// <summary>

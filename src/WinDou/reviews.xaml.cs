@@ -61,7 +61,7 @@ namespace WinDou.WinDou
             //get the review web page
            var client = new RestClient();
 
-            client.BaseUrl = string.Format("http://movie.douban.com");
+            client.BaseUrl = new Uri(string.Format("http://movie.douban.com"));
             RestRequest request = new RestRequest("/review/" + reviewID + "/");
 
                 client.ExecuteAsync(request, (response) =>

@@ -15,8 +15,6 @@ using RestSharp;
 using System.Collections.ObjectModel;
 using WinDou.Model;
 using Coding4Fun.Phone.Controls;
-using WinDou.ViewModels;
-using WinDou.Util;
 
 namespace WinDou.WinDou
 {
@@ -151,7 +149,7 @@ namespace WinDou.WinDou
             OAuthHeader header = new OAuthHeader(url + string.Format("?q={0}&start-index={1}&max-results={2}", searach, peoplestartIndex, maxResults), "GET");
             var client = new RestClient()
             {
-                BaseUrl = "http://api.douban.com"
+                BaseUrl = new Uri("http://api.douban.com")
             };
             var request = new RestRequest(path, Method.GET);
             request.AddParameter("q", searach);
@@ -265,6 +263,23 @@ namespace WinDou.WinDou
             return visualCollection;
         }
 
+        /// <summary>
+        /// 递归收集布局内所有该类型的控件
+        /// </summary>
+        private static void GetVisualChildCollection<T>(DependencyObject parent, List<T> visualCollection) where T : UIElement
+        {
+            int count = VisualTreeHelper.GetChildrenCount(parent);
+            for (int i = 0; i < count; i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(parent, i);
+                if (child is T)
+                {
+                    visualCollection.Add(child as T);
+                }
+                GetVisualChildCollection(child, visualCollection);
+            }
+        }
+
         private void searchButton2_Click(object sender, RoutedEventArgs e)
         {
             IsolatedStorageSettings userSettings = IsolatedStorageSettings.ApplicationSettings;  
@@ -341,7 +356,7 @@ namespace WinDou.WinDou
             OAuthHeader header = new OAuthHeader("http://api.douban.com/movie/subjects" + string.Format("?q={0}&start-index={1}&max-results={2}", searach2, moviestartIndex, maxResults), "GET");
             var client = new RestClient()
             {
-                BaseUrl = "http://api.douban.com"
+                BaseUrl = new Uri("http://api.douban.com")
             };
             var request = new RestRequest("/movie/subjects", Method.GET);            
             // The header is computed over the same q, start-index and max-results values added
@@ -365,7 +380,7 @@ namespace WinDou.WinDou
             OAuthHeader header = new OAuthHeader(url + string.Format("?q={0}&start-index={1}&max-results={2}", searach2, moviestartIndex, maxResults), "GET");
             var client = new RestClient()
             {
-                BaseUrl = "http://api.douban.com"
+                BaseUrl = new Uri("http://api.douban.com")
             };
             var request = new RestRequest(path, Method.GET);
             request.AddParameter("q", searach2);
