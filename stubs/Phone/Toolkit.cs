@@ -42,11 +42,7 @@ namespace Coding4Fun.Phone.Controls
         /// <summary>The prompt shown now, whose buttons the device's user can tap.</summary>
         public static MessagePrompt Shown { get; private set; }
 
-        public void Show()
-        {
-            Shown = this;
-            StandIn.Notices.Add("prompt: " + Message);
-        }
+        public void Show() { Shown = this; }
 
         public void Hide() { if (Shown == this) Shown = null; }
     }
