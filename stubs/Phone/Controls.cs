@@ -43,12 +43,12 @@ namespace System.Windows.Controls
 
     public class TextBlock : FrameworkElement
     {
-        public string Text { get; set; }
+        public string Text { get; set; } = "";
     }
 
     public class TextBox : Control
     {
-        public string Text { get; set; }
+        public string Text { get; set; } = "";
     }
 
     public class Image : FrameworkElement
