@@ -137,7 +137,6 @@ namespace System.Windows.Controls
             set
             {
                 if (value == selectedIndex) return;
-                var items = Items.Snapshot();
                 object old = SelectedItem;
                 selectedIndex = value;
                 object now = SelectedItem;

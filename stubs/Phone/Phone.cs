@@ -82,12 +82,7 @@ namespace Microsoft.Phone.Controls
     {
         readonly List<JournalEntry> backStack = new List<JournalEntry>();
         readonly SynchronizationContext ui = SynchronizationContext.Current;
-        readonly Assembly app;
-
-        public PhoneApplicationFrame()
-        {
-            app = Application.Current == null ? Assembly.GetCallingAssembly() : Application.Current.GetType().Assembly;
-        }
+        readonly Assembly app = Application.Current.GetType().Assembly;
 
         public Uri CurrentSource { get; private set; }
         public bool CanGoBack { get { lock (backStack) return backStack.Count > 0; } }
