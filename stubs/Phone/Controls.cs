@@ -70,12 +70,6 @@ namespace System.Windows.Controls
 
     public class StackPanel : Panel { }
 
-    public class Border : FrameworkElement
-    {
-        public UIElement Child { get; set; }
-        internal override IList<DependencyObject> VisualChildren { get { return Child == null ? new DependencyObject[0] : new DependencyObject[] { Child }; } }
-    }
-
     public class ScrollViewer : ContentControl { }
 
     public class ProgressBar : RangeBase

@@ -16,10 +16,7 @@ namespace System.Windows.Media
         public static Color Gray { get { return Color.FromArgb(255, 128, 128, 128); } }
     }
 
-    public class Brush : DependencyObject
-    {
-        public double Opacity { get; set; } = 1;
-    }
+    public class Brush : DependencyObject { }
 
     public class SolidColorBrush : Brush
     {

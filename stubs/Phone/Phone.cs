@@ -15,8 +15,6 @@ using System.Windows.Navigation;
 
 namespace System.Windows.Navigation
 {
-    public enum NavigationMode { New, Back }
-
     public class NavigationEventArgs : EventArgs
     {
         public NavigationEventArgs(object content, Uri uri) { Content = content; Uri = uri; }
@@ -44,7 +42,6 @@ namespace System.Windows.Navigation
 
         public bool Navigate(Uri source) { return frame.Navigate(source); }
         public void GoBack() { frame.GoBack(); }
-        public bool CanGoBack { get { return frame.CanGoBack; } }
         public JournalEntry RemoveBackEntry() { return frame.RemoveBackEntry(); }
         public IEnumerable<JournalEntry> BackStack { get { return frame.BackStack; } }
     }

@@ -15,11 +15,7 @@ namespace System.IO.IsolatedStorage
 
         public void Add(string key, object value) { lock (values) values.Add(key, value); }
 
-        public bool Remove(string key) { lock (values) return values.Remove(key); }
-
         public void Clear() { lock (values) values.Clear(); }
-
-        public void Save() { }
 
         public object this[string key]
         {

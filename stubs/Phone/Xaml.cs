@@ -86,7 +86,6 @@ namespace System.Windows
             if (parent is Panel) ((Panel)parent).Children.Add((UIElement)child);
             else if (parent is ItemsControl) ((ItemsControl)parent).Items.Add(child);
             else if (parent is ContentControl) ((ContentControl)parent).Content = child;
-            else if (parent is Border) ((Border)parent).Child = (UIElement)child;
             else if (parent is Controls.Primitives.Popup) ((Controls.Primitives.Popup)parent).Child = (UIElement)child;
         }
 
