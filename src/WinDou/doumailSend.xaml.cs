@@ -61,7 +61,7 @@ namespace WinDou.WinDou
             RestRequest request = new RestRequest("/doumail", Method.POST);
             request.RequestFormat = DataFormat.Xml;
             request.AddHeader("Authorization", token_oauth.getHeader());
-            request.AddBody(data);
+            request.AddParameter("application/atom+xml", data, ParameterType.RequestBody);
             // The success toast is shown for any response, including failures.
             apiClient.ExecuteAsync(request, response =>
             {
