@@ -38,10 +38,15 @@ namespace WinDou.Tests
             return screen;
         }
 
-        /// <summary>Signs in from MainPage as the user does and comes back to MainPage.</summary>
+        /// <summary>
+        /// Signs in from MainPage as the user does and comes back to MainPage. The first sign-in of
+        /// a run may pause past the quiet time before its prompt shows, so the prompt is awaited.
+        /// </summary>
         protected string SignIn()
         {
-            return Do("tap loginButton", "tap finishButton", "tap 确定");
+            string screen = Do("tap loginButton", "tap finishButton");
+            for (int i = 0; i < 20 && !screen.Contains("prompt: "); i++) screen = Do("show");
+            return Do("tap 确定");
         }
     }
 }
