@@ -34,7 +34,11 @@ namespace Device
 
         PhoneApplicationFrame frame;
 
-        static Device() { ActivitySource.AddActivityListener(http); }
+        /// <summary>
+        /// Each request of the app holds a pool thread while it waits; on a machine of few cores
+        /// the pool grows by one thread about every half second, longer than the idle wait.
+        /// </summary>
+        static Device() { ActivitySource.AddActivityListener(http); ThreadPool.SetMinThreads(32, 32); }
 
         /// <summary>Starts the app: App on the UI thread, then the first page the manifest names.</summary>
         public Device()
