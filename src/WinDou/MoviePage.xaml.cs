@@ -788,7 +788,7 @@ namespace WinDou.WinDou
                         toast.Opacity = 0.95;
                         toast.FontSize = 20;
                         toast.Show();
-                        progressBar2.Visibility = Visibility.Collapsed;
+                        progressBar4.Visibility = Visibility.Collapsed;
                     }
                     else
                     {
@@ -833,7 +833,7 @@ namespace WinDou.WinDou
                         toast.Background = new SolidColorBrush(Colors.Gray);
                         toast.FontSize = 20;
                         toast.Show();
-                        progressBar2.Visibility = Visibility.Collapsed;
+                        progressBar6.Visibility = Visibility.Collapsed;
                     }
                     else
                     {
