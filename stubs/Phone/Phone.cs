@@ -22,6 +22,7 @@ namespace System.Windows.Navigation
         public NavigationEventArgs(object content, Uri uri) { Content = content; Uri = uri; }
         public object Content { get; private set; }
         public Uri Uri { get; private set; }
+        public NavigationMode NavigationMode { get; internal set; }
     }
 
     public class JournalEntry
@@ -181,7 +182,7 @@ namespace Microsoft.Phone.Controls
             page.NavigationContext = new NavigationContext(query);
             Content = page;
             CurrentSource = source;
-            var e = new NavigationEventArgs(page, source);
+            var e = new NavigationEventArgs(page, source) { NavigationMode = isNew ? NavigationMode.New : NavigationMode.Back };
             page.NavigatedTo(e);
             page.RaiseLoaded();
             Navigated?.Invoke(this, e);
