@@ -17,6 +17,9 @@ namespace WinDou.Tests
         {
             var server = SiteServer.Start();
             Environment.SetEnvironmentVariable("http_proxy", server.ProxyUrl);
+            // The run's first sign-in compiles the app's request paths, longer than a test's quiet time.
+            var cold = new Device.Device { QuietMilliseconds = 1000 };
+            foreach (string gesture in new[] { "tap loginButton", "tap finishButton", "tap 确定" }) cold.Do(gesture);
             return server;
         });
 
