@@ -74,9 +74,9 @@ namespace WinDou.WinDou
                 getReviews();               
                 reviewsListBox.ItemsSource = reviews;
             }
-            // When "add" is present, the two entries before this page are dropped on arrival, so
-            // Back skips them; coming back to this page drops nothing more.
-            if (NavigationContext.QueryString.ContainsKey("add") && e.NavigationMode == System.Windows.Navigation.NavigationMode.New)
+            // When "add" is present, the two entries before this page are dropped, so Back skips
+            // them.
+            if (NavigationContext.QueryString.ContainsKey("add"))
             {
                 NavigationService.RemoveBackEntry();
                 NavigationService.RemoveBackEntry();

@@ -20,7 +20,6 @@ namespace System.Windows.Navigation
         public NavigationEventArgs(object content, Uri uri) { Content = content; Uri = uri; }
         public object Content { get; private set; }
         public Uri Uri { get; private set; }
-        public NavigationMode NavigationMode { get; internal set; }
     }
 
     public class JournalEntry
@@ -174,7 +173,7 @@ namespace Microsoft.Phone.Controls
             page.NavigationContext = new NavigationContext(query);
             Content = page;
             CurrentSource = source;
-            var e = new NavigationEventArgs(page, source) { NavigationMode = isNew ? NavigationMode.New : NavigationMode.Back };
+            var e = new NavigationEventArgs(page, source);
             page.NavigatedTo(e);
             page.RaiseLoaded();
             Navigated?.Invoke(this, e);
