@@ -17,9 +17,6 @@ namespace WinDou.Tests
         {
             var server = SiteServer.Start();
             Environment.SetEnvironmentVariable("http_proxy", server.ProxyUrl);
-            // The run's first sign-in compiles the app's request paths, longer than a test's quiet time.
-            var cold = new Device.Device { QuietMilliseconds = 1000 };
-            foreach (string gesture in new[] { "tap loginButton", "tap finishButton", "tap 确定" }) cold.Do(gesture);
             return server;
         });
 
@@ -41,15 +38,10 @@ namespace WinDou.Tests
             return screen;
         }
 
-        /// <summary>
-        /// Signs in from MainPage as the user does and comes back to MainPage. The first sign-in of
-        /// a run may pause past the quiet time before its prompt shows, so the prompt is awaited.
-        /// </summary>
+        /// <summary>Signs in from MainPage as the user does and comes back to MainPage.</summary>
         protected string SignIn()
         {
-            string screen = Do("tap loginButton", "tap finishButton");
-            for (int i = 0; i < 20 && !screen.Contains("prompt: "); i++) screen = Do("show");
-            return Do("tap 确定");
+            return Do("tap loginButton", "tap finishButton", "tap 确定");
         }
     }
 }

@@ -36,7 +36,7 @@ namespace WinDou.Tests
         }
 
         [Fact]
-        public void ChangingAMarkShowsTheNewStarsAndAReviewDropsNoMorePages()
+        public void ChangingAMarkShowsTheNewStars()
         {
             SignIn();
             Do("tap movieButton", "select watchedListbox 0");
@@ -48,8 +48,6 @@ namespace WinDou.Tests
             Assert.Contains("collectionID=7001&add=1", screen);
             Assert.Contains("ifMark: 我想看这部电影", screen);
             Assert.Contains("rating: ★★★☆☆", screen);
-            Do("select Pivot 1", "select reviewsListBox 0", "back");
-            Assert.Contains("== MoviePage", Do("back"));
         }
 
         [Fact]

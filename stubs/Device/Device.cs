@@ -177,7 +177,7 @@ namespace Device
             {
                 Thread.Sleep(50);
                 string now = Print();
-                if (now != last || (ui.Busy && MessageBox.Asking == null) || Volatile.Read(ref requests) > 0 || Volatile.Read(ref WebBrowser.Loading) > 0) { last = now; sameSince = watch.ElapsedMilliseconds; }
+                if (now != last || (ui.Busy && MessageBox.Asking == null) || Volatile.Read(ref requests) > 0 || ThreadPool.PendingWorkItemCount > 0) { last = now; sameSince = watch.ElapsedMilliseconds; }
                 else if (watch.ElapsedMilliseconds - sameSince >= QuietMilliseconds) break;
             }
             var text = new StringBuilder(last);

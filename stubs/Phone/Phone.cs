@@ -216,8 +216,6 @@ namespace Microsoft.Phone.Controls
         public string Text { get; private set; }
         public event EventHandler<NavigatingEventArgs> Navigating;
         public event EventHandler<NavigationEventArgs> Navigated;
-        /// <summary>Pages being loaded now; the device counts them as work, as its first request can start late.</summary>
-        public static int Loading;
 
         public void Navigate(Uri uri)
         {
@@ -225,10 +223,8 @@ namespace Microsoft.Phone.Controls
             Navigating?.Invoke(this, navigating);
             if (navigating.Cancel) return;
             Source = uri;
-            Interlocked.Increment(ref Loading);
             try { Text = http.GetStringAsync(uri).Result; }
             catch (Exception ex) { Text = ex.GetBaseException().Message; }
-            finally { Interlocked.Decrement(ref Loading); }
             Navigated?.Invoke(this, new NavigationEventArgs(null, uri));
         }
     }
