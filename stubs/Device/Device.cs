@@ -34,7 +34,9 @@ namespace Device
 
         PhoneApplicationFrame frame;
 
-        static Device() { ActivitySource.AddActivityListener(http); }
+        // On a machine with few cores the pool adds threads slowly; a request then starts later
+        // than the quiet time and the screen counts as idle too early.
+        static Device() { ActivitySource.AddActivityListener(http); ThreadPool.SetMinThreads(32, 32); }
 
         /// <summary>Starts the app: App on the UI thread, then the first page the manifest names.</summary>
         public Device()
