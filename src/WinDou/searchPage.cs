@@ -115,6 +115,7 @@ namespace WinDou.WinDou
                 {
                     // The previous results are removed before the new request, so pages from an
                     // older keyword do not stay above the new ones.
+                    peoplestartIndex = 1;
                     if (findPeopleListbox.Items.Count != 0)
                     {
                         watch.Clear();
@@ -299,6 +300,7 @@ namespace WinDou.WinDou
                 }
                 else
                 {
+                    moviestartIndex = 1;
                     // A stored access token selects the signed film request. Without one, the
                     // unsigned variant is used.
                     if (userSettings.Contains("accessToken"))
