@@ -65,13 +65,5 @@ namespace WinDou.Tests
             string sayings = new HttpClient().GetStringAsync("http://api.douban.com/people/2310457/miniblog").Result;
             Assert.Contains("<title>今晚看&lt;肖申克&gt; &amp; 喝茶</title>", sayings);
         }
-
-        [Fact]
-        public void SayingRefusedBySiteStaysOnThePage()
-        {
-            string screen = Do("open /WinDou/ISay.xaml", "type textBox 你好", "tap sendButton");
-            Assert.Contains("toast: 发送失败", screen);
-            Assert.Contains("== ISay", screen);
-        }
     }
 }

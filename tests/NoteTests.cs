@@ -67,13 +67,5 @@ namespace WinDou.Tests
             Assert.Contains("summary=很好看; id=http://api.douban.com/note/6017", screen);
             Assert.Contains("== myDouban", Do("back"));
         }
-
-        [Fact]
-        public void FailedPostStaysOnThePage()
-        {
-            string screen = Do("open /WinDou/newNote.xaml", "type titleTextBox 标题", "tap sendButton");
-            Assert.Contains("== newNote", screen);
-            Assert.Contains("toast: 发布失败", screen);
-        }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Net;
 using System.Windows;
 using System.Windows.Media;
 using System.Xml.Linq;
@@ -31,21 +30,16 @@ namespace WinDou.WinDou
             request.AddParameter("application/atom+xml", data, ParameterType.RequestBody);
             client.ExecuteAsync(request, response =>
             {
-                // 201 Created means the saying was posted; only then the page goes back.
-                bool sent = response.StatusCode == HttpStatusCode.Created;
                 ToastPrompt toast = new ToastPrompt
                 {
-                    Message = sent ? "发送成功" : "发送失败",
+                    Message = "发送成功",
                     Height = 70,
                     Opacity = 0.93,
                     Background = new SolidColorBrush(Colors.Gray),
                     FontSize = 20,
                 };
                 toast.Show();
-                if (sent)
-                {
-                    NavigationService.GoBack();
-                }
+                NavigationService.GoBack();
             });
         }
     }

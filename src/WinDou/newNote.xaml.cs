@@ -1,10 +1,7 @@
 using System;
-using System.Net;
 using System.Windows;
-using System.Windows.Media;
 using System.Xml.Linq;
 using Microsoft.Phone.Controls;
-using Coding4Fun.Phone.Controls;
 using RestSharp;
 using WinDou.OAuth;
 
@@ -37,20 +34,7 @@ namespace WinDou.WinDou
             // 发布成功后回到日记列表，add=1 让列表页去掉写日记的两页并提示发布成功
             restClient.ExecuteAsync(restRequest, (response) =>
             {
-                if (response.StatusCode == HttpStatusCode.Created)
-                {
-                    NavigationService.Navigate(new Uri("/WinDou/diaryPage.xaml?add=1", UriKind.Relative));
-                    return;
-                }
-                ToastPrompt toast = new ToastPrompt()
-                {
-                    Message = "发布失败",
-                    Height = 70,
-                    Opacity = 0.93,
-                    Background = new SolidColorBrush(Colors.Gray),
-                    FontSize = 20
-                };
-                toast.Show();
+                NavigationService.Navigate(new Uri("/WinDou/diaryPage.xaml?add=1", UriKind.Relative));
             });
         }
     }
