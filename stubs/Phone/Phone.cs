@@ -204,7 +204,6 @@ namespace Microsoft.Phone.Controls
     {
         public NavigatingEventArgs(Uri uri) { Uri = uri; }
         public Uri Uri { get; private set; }
-        public bool Cancel { get; set; }
     }
 
     /// <summary>Loads the page it is sent to (a GET through the same network), raising Navigating and Navigated.</summary>
@@ -213,18 +212,15 @@ namespace Microsoft.Phone.Controls
         static readonly HttpClient http = new HttpClient();
 
         public Uri Source { get; private set; }
-        public string Text { get; private set; }
         public event EventHandler<NavigatingEventArgs> Navigating;
         public event EventHandler<NavigationEventArgs> Navigated;
 
         public void Navigate(Uri uri)
         {
-            var navigating = new NavigatingEventArgs(uri);
-            Navigating?.Invoke(this, navigating);
-            if (navigating.Cancel) return;
+            Navigating?.Invoke(this, new NavigatingEventArgs(uri));
             Source = uri;
-            try { Text = http.GetStringAsync(uri).Result; }
-            catch (Exception ex) { Text = ex.GetBaseException().Message; }
+            try { http.GetStringAsync(uri).Wait(); }
+            catch (AggregateException) { } // a page that fails to load leaves the browser as it is
             Navigated?.Invoke(this, new NavigationEventArgs(null, uri));
         }
     }
