@@ -15,11 +15,14 @@ using System.Windows.Navigation;
 
 namespace System.Windows.Navigation
 {
+    public enum NavigationMode { New, Back }
+
     public class NavigationEventArgs : EventArgs
     {
-        public NavigationEventArgs(object content, Uri uri) { Content = content; Uri = uri; }
+        public NavigationEventArgs(object content, Uri uri, NavigationMode mode = NavigationMode.New) { Content = content; Uri = uri; NavigationMode = mode; }
         public object Content { get; private set; }
         public Uri Uri { get; private set; }
+        public NavigationMode NavigationMode { get; private set; }
     }
 
     public class JournalEntry
@@ -173,7 +176,7 @@ namespace Microsoft.Phone.Controls
             page.NavigationContext = new NavigationContext(query);
             Content = page;
             CurrentSource = source;
-            var e = new NavigationEventArgs(page, source);
+            var e = new NavigationEventArgs(page, source, isNew ? NavigationMode.New : NavigationMode.Back);
             page.NavigatedTo(e);
             page.RaiseLoaded();
             Navigated?.Invoke(this, e);
