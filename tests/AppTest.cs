@@ -9,7 +9,7 @@ namespace WinDou.Tests
 {
     /// <summary>
     /// Starts the app on the device, fresh: the site's data as in its file and no stored settings.
-    /// The site's stand-in runs once for all tests and the app reaches it through http_proxy.
+    /// The site's stand-in runs once for all tests and the app reaches it through http_proxy and https_proxy.
     /// </summary>
     public abstract class AppTest
     {
@@ -17,6 +17,7 @@ namespace WinDou.Tests
         {
             var server = SiteServer.Start();
             Environment.SetEnvironmentVariable("http_proxy", server.ProxyUrl);
+            Environment.SetEnvironmentVariable("https_proxy", server.TlsProxyUrl);
             return server;
         });
 

@@ -32,7 +32,7 @@ namespace WinDou.WinDou
         string accessToken = "";
         string accessTokenSecret = "";
         Uri requestTokenUri = new Uri("http://www.douban.com/service/auth/request_token");
-        Uri accessTokenUri = new Uri("http://www.douban.com/service/auth/access_token");
+        Uri accessTokenUri = new Uri("https://www.douban.com/service/auth/access_token");
         string authorizationUri = "http://www.douban.com/service/auth/authorize?oauth_token=";
         Uri miniblogUri = new Uri("http://api.douban.com/miniblog/saying");
         OAuthBase oAuth = new OAuthBase();
@@ -276,7 +276,7 @@ namespace WinDou.WinDou
             parameters.AppendFormat("oauth_token={0}&", requestToken);        
             string responseBody = "";      
             var client = new RestSharp.RestClient();
-            client.BaseUrl = new Uri("http://www.douban.com");
+            client.BaseUrl = new Uri("https://www.douban.com");
             var request = new RestRequest(parameters.ToString(), Method.GET);    
             client.ExecuteAsync(request, response =>
             {            

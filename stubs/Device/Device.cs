@@ -5,6 +5,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using System.Net;
+using System.Net.Security;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -36,9 +38,15 @@ namespace Device
 
         /// <summary>
         /// Each request of the app holds a pool thread while it waits; on a machine of few cores
-        /// the pool grows by one thread about every half second, longer than the idle wait.
+        /// the pool grows by one thread about every half second, longer than the idle wait. The
+        /// phone trusts the site's certificate, here the site stand-in's own.
         /// </summary>
-        static Device() { ActivitySource.AddActivityListener(http); ThreadPool.SetMinThreads(32, 32); }
+        static Device()
+        {
+            ActivitySource.AddActivityListener(http);
+            ThreadPool.SetMinThreads(32, 32);
+            ServicePointManager.ServerCertificateValidationCallback = (s, cert, chain, errors) => errors == SslPolicyErrors.None || Server.SiteServer.Certificate.Equals(cert);
+        }
 
         /// <summary>Starts the app: App on the UI thread, then the first page the manifest names.</summary>
         public Device()

@@ -1,5 +1,5 @@
 // Stand-in for the phone: starts the site's stand-in server, points the app at it through
-// http_proxy, starts the app and reads the user's gestures from standard input, one a line.
+// http_proxy and https_proxy, starts the app and reads the user's gestures from standard input, one a line.
 using System;
 using Server;
 
@@ -11,6 +11,7 @@ namespace Device
         {
             var server = SiteServer.Start();
             Environment.SetEnvironmentVariable("http_proxy", server.ProxyUrl);
+            Environment.SetEnvironmentVariable("https_proxy", server.TlsProxyUrl);
             Console.OutputEncoding = System.Text.Encoding.UTF8;
             var device = new Device();
             Console.Write(device.Screen());
