@@ -22,6 +22,36 @@ namespace WinDou.Tests
             Assert.Contains("0: title=回复：周末一起看电影吗; author=达罗; published=2012-04-27 21:00; id=http://api.douban.com/doumail/8024", screen);
         }
 
+        /// <summary>Each box pages by its own offset, and a scroll past its last page leaves no busy bar and no empty-box text.</summary>
+        [Fact]
+        public void EachBoxPagesOnItsOwnToItsEnd()
+        {
+            OpenMail();
+            string screen = Do("select Pivot 1", "scroll outBox");
+            Assert.Contains("outBox: 5 items", screen);
+            Assert.DoesNotContain("progressBar4", screen);
+            Assert.DoesNotContain("watchedText1", screen);
+            Assert.Contains("inBox: 23 items", Do("select Pivot 0", "scroll inBox"));
+            screen = Do("scroll inBox");
+            Assert.DoesNotContain("progressBar2", screen);
+            Assert.DoesNotContain("watchedText", screen);
+        }
+
+        /// <summary>Back on the lists the same mail opens again; an arrival after sending drops its back entries and toasts once.</summary>
+        [Fact]
+        public void ComingBackToTheMailPage()
+        {
+            OpenMail();
+            Assert.Contains("== doumailIn /WinDou/doumailIn.xaml?doumailID=8001", Do("select inBox 0", "back", "select inBox 0"));
+            Assert.Contains("== doumailOut /WinDou/doumailOut.xaml?doumailID=8024", Do("back", "select Pivot 1", "select outBox 0", "back", "select outBox 0"));
+            Assert.Contains("toast: 发送成功", Do("back", "open /WinDou/douMail.xaml?add=1"));
+            string screen = Do("select inBox 0", "back");
+            Assert.Contains("== douMail", screen);
+            Assert.DoesNotContain("toast", screen);
+            Assert.DoesNotContain("error", screen);
+            Assert.Contains("== MainPage", Do("back"));
+        }
+
         [Fact]
         public void ReadingAMailAndItsReplyPage()
         {

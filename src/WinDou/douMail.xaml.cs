@@ -18,11 +18,16 @@ using WinDou.OAuth;
 namespace WinDou.WinDou {
     public partial class douMail: PhoneApplicationPage {
         /// <summary>
-        /// Page offset sent as start-index; the first page starts at 1, and each scroll-to-end adds
-        /// 20. It is shared by both the inbox and the outbox, so paging one box also moves the
-        /// other.
+        /// Page offsets sent as start-index, startIndex for the inbox and startIndex1 for the
+        /// outbox; the first page starts at 1, and each scroll-to-end adds 20.
         /// </summary>
         private int startIndex = 1;
+        private int startIndex1 = 1;
+        /// <summary>
+        /// True while a next page of that box is on its way; its scroll handler does nothing then.
+        /// </summary>
+        bool loadingInbox;
+        bool loadingOutbox;
         /// <summary>
         /// Page size sent as max-results; the +20 step in the scroll handlers must stay equal to
         /// it, or pages overlap or skip entries.
@@ -74,9 +79,9 @@ namespace WinDou.WinDou {
                 toast.FontSize = 20;
                 toast.Show();
             }
-            // When arriving with "add" after sending, the two back entries removed are the pages
-            // used to write the message, so Back skips past them.
-            if(this.NavigationContext.QueryString.ContainsKey("add")) {
+            // When arriving with "add" after sending (not when coming back), the two back entries
+            // removed are the pages used to write the message, so Back skips past them.
+            if(e.NavigationMode == NavigationMode.New && this.NavigationContext.QueryString.ContainsKey("add")) {
                 NavigationService.RemoveBackEntry();
                 NavigationService.RemoveBackEntry();
                 ToastPrompt toast = new ToastPrompt();
@@ -108,18 +113,23 @@ namespace WinDou.WinDou {
                 else {
                     LoadingText.Visibility = Visibility.Collapsed;
                     progressBar1.Visibility = Visibility.Collapsed;
-                    watchedText.Visibility = Visibility.Visible;
+                    progressBar2.Visibility = Visibility.Collapsed;
+                    // A page past the last one has no entry either; the box is empty only when its
+                    // list is.
+                    if(doumailInbox.Count == 0)
+                        watchedText.Visibility = Visibility.Visible;
                 }
+                loadingInbox = false;
             });
         }
         private void getOutbox() {
-            string url = "http://api.douban.com/doumail/outbox?start-index=" + startIndex + "&max-results=" + maxResults;
+            string url = "http://api.douban.com/doumail/outbox?start-index=" + startIndex1 + "&max-results=" + maxResults;
             OAuthHeader oauth = new OAuthHeader(url, "GET");
             var client = new RestClient();
             client.BaseUrl = new Uri("http://api.douban.com");
             RestRequest request = new RestRequest("/doumail/outbox", Method.GET);
             request.AddHeader("Authorization", oauth.getHeader());
-            request.AddParameter("start-index", startIndex);
+            request.AddParameter("start-index", startIndex1);
             request.AddParameter("max-results", maxResults);
             // execute the request
             client.ExecuteAsync(request, response => {
@@ -130,8 +140,11 @@ namespace WinDou.WinDou {
                 else {
                     LoadingText1.Visibility = Visibility.Collapsed;
                     progressBar3.Visibility = Visibility.Collapsed;
-                    watchedText1.Visibility = Visibility.Visible;
+                    progressBar4.Visibility = Visibility.Collapsed;
+                    if(doumailOutbox.Count == 0)
+                        watchedText1.Visibility = Visibility.Visible;
                 }
+                loadingOutbox = false;
             });
         }
         private void inBoxXML(string XMLfile) {
@@ -214,12 +227,14 @@ namespace WinDou.WinDou {
         private void inBox_Loaded(object sender, RoutedEventArgs e) {
             List<ScrollBar> scrollBarList = GetVisualChildCollection<ScrollBar>(inBox);
             foreach(ScrollBar sb in scrollBarList) {
+                sb.ValueChanged -= new RoutedPropertyChangedEventHandler<double>(verticalScrollBar_ValueChanged);
                 sb.ValueChanged += new RoutedPropertyChangedEventHandler<double>(verticalScrollBar_ValueChanged);
             }
         }
         private void outBox_Loaded(object sender, RoutedEventArgs e) {
             List<ScrollBar> scrollBarList = GetVisualChildCollection<ScrollBar>(outBox);
             foreach(ScrollBar sb in scrollBarList) {
+                sb.ValueChanged -= new RoutedPropertyChangedEventHandler<double>(verticalScrollBar_ValueChanged1);
                 sb.ValueChanged += new RoutedPropertyChangedEventHandler<double>(verticalScrollBar_ValueChanged1);
             }
         }
@@ -230,11 +245,11 @@ namespace WinDou.WinDou {
             var max = scrollBar.GetValue(RangeBase.MaximumProperty);
             if(value != null && max != null) {
                 var doubleValue = (double)value;
-                // Fires when the scroll value is within 1 of its maximum. Each further
-                // ValueChanged in that range asks for another page, so a single fling can advance
-                // startIndex several times.
+                // Fires when the scroll value is within 1 of its maximum. Further ValueChanged in
+                // that range ask for nothing while the page asked for is on its way.
                 var doubleMax = (double)max - 1.0;
-                if(doubleValue >= doubleMax) {
+                if(doubleValue >= doubleMax && !loadingInbox) {
+                    loadingInbox = true;
                     startIndex += 20;
                     getInbox();
                     progressBar2.Visibility = Visibility.Visible;
@@ -249,8 +264,9 @@ namespace WinDou.WinDou {
             if(value != null && max != null) {
                 var doubleValue = (double)value;
                 var doubleMax = (double)max - 1.0;
-                if(doubleValue >= doubleMax) {
-                    startIndex += 20;
+                if(doubleValue >= doubleMax && !loadingOutbox) {
+                    loadingOutbox = true;
+                    startIndex1 += 20;
                     getOutbox();
                     progressBar4.Visibility = Visibility.Visible;
                 }
@@ -291,9 +307,8 @@ namespace WinDou.WinDou {
                         a += enumerable;
                     }
                 }
-                // The selection is never reset, so tapping the same item again raises no
-                // SelectionChanged.
                 NavigationService.Navigate(new Uri("/WinDou/doumailIn.xaml?doumailID=" + a, UriKind.Relative));
+                inBox.SelectedIndex = -1;
             }
         }
         private void outBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
@@ -306,6 +321,7 @@ namespace WinDou.WinDou {
                     }
                 }
                 NavigationService.Navigate(new Uri("/WinDou/doumailOut.xaml?doumailID=" + a, UriKind.Relative));
+                outBox.SelectedIndex = -1;
             }
         }
     }
