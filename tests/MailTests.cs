@@ -90,6 +90,20 @@ namespace WinDou.Tests
             Assert.Contains("outBox: 4 items", Do("select Pivot 1"));
         }
 
+        /// <summary>A mail that does not exist: its page stops the spinner, and deleting it says so.</summary>
+        [Fact]
+        public void AMailThatIsGone()
+        {
+            OpenMail();
+            foreach (string page in new[] { "doumailIn", "doumailOut" })
+            {
+                Assert.DoesNotContain("(progress shown)", Do("open /WinDou/" + page + ".xaml?doumailID=99999"));
+                string screen = Do("tap button2");
+                Assert.Contains("== douMail", screen);
+                Assert.Contains("toast: 删除失败", screen);
+            }
+        }
+
         /// <summary>From a member's profile, 发豆邮 to myself: the mail is in my inbox and my outbox.</summary>
         [Fact]
         public void SentMailReachesInboxAndOutbox()

@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Navigation;
@@ -54,6 +55,11 @@ namespace WinDou.WinDou
             // spinner is hidden on success.
             apiClient.ExecuteAsync(request, response =>
             {
+                if (response.StatusCode != HttpStatusCode.OK)
+                {
+                    gProgress.HideProgress();
+                    return;
+                }
                 string XMLfile = response.Content;
 
                 mailContextXML(XMLfile);
@@ -153,9 +159,8 @@ namespace WinDou.WinDou
 
         private void button1_Click(object sender, RoutedEventArgs e)
         {
-            // Values go into the query string unescaped, so a name containing "&" or "#" splits
-            // the parameters doumailSend reads.
-            NavigationService.Navigate(new Uri("/WinDou/doumailSend.xaml?uri=" + uri + "&name=" + name.Text + "&icon=" + icon111, UriKind.Relative));    
+            // The name is escaped, as it may hold "&" or "#"; the frame decodes it for doumailSend.
+            NavigationService.Navigate(new Uri("/WinDou/doumailSend.xaml?uri=" + uri + "&name=" + Uri.EscapeDataString(name.Text) + "&icon=" + icon111, UriKind.Relative));    
         }
 
         private void button2_Click(object sender, RoutedEventArgs e)
@@ -172,7 +177,7 @@ namespace WinDou.WinDou
             {
                 ToastPrompt success = new ToastPrompt();
 
-                success.Message = "删除成功";
+                success.Message = response.StatusCode == HttpStatusCode.OK ? "删除成功" : "删除失败";
                 success.Height = 70;
                 success.Opacity = 0.93;
                 success.Background = new SolidColorBrush(Colors.Gray);
@@ -182,8 +187,8 @@ namespace WinDou.WinDou
                 success.Show();
             });
 
-            // Leaves the page at once, before the DELETE completes; the toast appears whatever the
-            // response status is.
+            // Leaves the page at once, before the DELETE completes; the toast then tells whether the
+            // site deleted the mail.
             this.NavigationService.GoBack();
         }
 

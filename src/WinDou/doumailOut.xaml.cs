@@ -49,6 +49,11 @@ namespace WinDou.WinDou
             // into the page controls.
             client.ExecuteAsync(request, response =>
             {
+                if (response.StatusCode != HttpStatusCode.OK)
+                {
+                    gProgress.HideProgress();
+                    return;
+                }
                 string XMLfile = response.Content;
                 mailContextXML(XMLfile);
             });
@@ -126,13 +131,13 @@ namespace WinDou.WinDou
             var client = new RestClient { BaseUrl = new Uri("http://api.douban.com") };
             var request = new RestRequest("/doumail/" + doumailID, Method.DELETE);
             request.AddHeader("Authorization", OAuth.getHeader());
-            // The toast reports success whatever the response holds, and the page goes back at
-            // once without waiting for the delete to finish.
+            // The toast tells whether the site deleted the mail, and the page goes back at once
+            // without waiting for the delete to finish.
             client.ExecuteAsync(request, response =>
             {
                 ToastPrompt toast = new ToastPrompt
                 {
-                    Message = "删除成功",
+                    Message = response.StatusCode == HttpStatusCode.OK ? "删除成功" : "删除失败",
                     Height = 70,
                     Opacity = .93,
                     Background = new SolidColorBrush(Colors.Gray),
