@@ -111,13 +111,23 @@ namespace WinDou.Tests
             SignIn();
             string screen = Do("tap myDoubanButton", "select Pivot 1", "select watchListbox 0", "select userDetail 1", "select watchListbox 0", "tap button1");
             Assert.Contains("person: 蓝溪", screen);
-            Assert.Contains("toast: 发送成功", Do("type textBox 周六见", "tap button1"));
+            Assert.Contains("toast: 发送成功", Do("type textBox 周六见 <资料馆> & 带票", "tap button1"));
 
             screen = Do("back", "back", "back", "select Pivot 0", "tap mailButton");
             Assert.Contains("0: title=蓝溪; author=蓝溪; published=", screen);
             Assert.Contains("id=http://api.douban.com/doumail/8030", screen);
             Assert.Contains("0: title=蓝溪; author=蓝溪;", Do("select Pivot 1"));
-            Assert.Contains("content: 周六见", Do("select outBox 0"));
+            Assert.Contains("content: 周六见 <资料馆> & 带票", Do("select outBox 0"));
+        }
+
+        /// <summary>A receiver who is no member: the site refuses the mail and the toast says so.</summary>
+        [Fact]
+        public void SendingToSomeoneWhoIsNoMemberFails()
+        {
+            SignIn();
+            string screen = Do("open /WinDou/doumailSend.xaml?uri=http://api.douban.com/people/99999&name=无名&icon=http://img3.douban.com/icon/u99999-1.jpg",
+                "type textBox 你好", "tap button1");
+            Assert.Contains("toast: 发送失败", screen);
         }
     }
 }

@@ -47,11 +47,11 @@ namespace WinDou.WinDou
             string uri = NavigationContext.QueryString["uri"];
             string name = NavigationContext.QueryString["name"];
             string icon = NavigationContext.QueryString["icon"];
-            // The body is built by concatenation without escaping, so "<" or "&" in the name or
-            // text yields malformed XML. The recipient uri read above does not appear in it; the
-            // title is the recipient's name.
-            string data = "<entry><db:attribute name=\"title\">"+name+"</db:attribute>"
-               + "<db:attribute name=\"content\">"+textBox.Text+"</db:attribute></entry>";
+            // Each value is escaped as it is put in. The receiver is named by its uri; the title is
+            // the recipient's name.
+            string data = "<entry><db:entity name=\"receiver\"><uri>"+System.Security.SecurityElement.Escape(uri)+"</uri></db:entity>"
+               + "<db:attribute name=\"title\">"+System.Security.SecurityElement.Escape(name)+"</db:attribute>"
+               + "<db:attribute name=\"content\">"+System.Security.SecurityElement.Escape(textBox.Text)+"</db:attribute></entry>";
 
             OAuthHeader token_oauth = new OAuthHeader("http://api.douban.com/doumail", "POST");
 
@@ -62,12 +62,12 @@ namespace WinDou.WinDou
             request.RequestFormat = DataFormat.Xml;
             request.AddHeader("Authorization", token_oauth.getHeader());
             request.AddParameter("application/atom+xml", data, ParameterType.RequestBody);
-            // The success toast is shown for any response, including failures.
+            // The toast tells whether the site took the mail (201 Created).
             apiClient.ExecuteAsync(request, response =>
             {
                 ToastPrompt success = new ToastPrompt();
 
-                success.Message = "发送成功";
+                success.Message = response.StatusCode == HttpStatusCode.Created ? "发送成功" : "发送失败";
                 success.Height = 70;
                 success.Opacity = 0.7;
                 success.Background = new SolidColorBrush(Colors.Gray);

@@ -123,15 +123,15 @@ namespace Server
 
         /// <summary>
         /// The signed-in member's mail: inbox, outbox, one mail (reading marks it read), DELETE,
-        /// and POST, whose title attribute names the receiver.
+        /// and POST, whose db:entity receiver names the receiver by its uri.
         /// </summary>
         Answer Doumail(Req r, Member me, string id)
         {
             if (me == null) return Unauthorized;
             if (r.Method == "POST")
             {
-                string title = Attribute(r.Body, "title");
-                Member to = site.Members.Find(m => m.Name == title);
+                string title = Attribute(r.Body, "title"), uri = Tag(r.Body, "uri");
+                Member to = site.Members.Find(m => ApiUrl + "people/" + m.Id == uri);
                 if (to == null) return Text(400, "no such receiver");
                 var sent = new Mail { Id = Site.NextId(site.Mails.Select(m => m.Id)), From = me.Id, To = to.Id, Time = Site.Now(), Unread = true, Title = title, Content = Attribute(r.Body, "content") ?? "" };
                 site.Mails.Insert(0, sent);
