@@ -173,6 +173,7 @@ namespace WinDou.WinDou
                 // collectionID is always passed empty from this page. The detail page receives
                 // both query keys whatever their values.
                 NavigationService.Navigate(new Uri(@"/WinDou/MovieDetail.xaml?movieID=" + movieID + @"&collectionID=" + collectionID, UriKind.Relative));
+                newlistBox1.SelectedIndex = -1;
             }
         }
 
@@ -194,28 +195,28 @@ namespace WinDou.WinDou
             // The heading comes from the span of the first li and goes into textBlock1, which is
             // styled large in the XAML.
             this.textBlock1.Text = node.SelectSingleNode(".//li[1]/span").InnerText;
-            this.hyperlinkButton1.Content = node.SelectSingleNode(".//li[2]/div[2]").InnerText;
-            // The link is read from the first child node of the entry's second div, so that child
-            // has to be the anchor element itself, with no text node before it.
-            this.goodlink1 = (node.SelectSingleNode(".//li[2]/div[2]").ChildNodes[0].Attributes["href"].Value).ToString();
-            this.hyperlinkButton2.Content = node.SelectSingleNode(".//li[3]/div[2]").InnerText;
-            this.goodlink2 = (node.SelectSingleNode(".//li[3]/div[2]").ChildNodes[0].Attributes["href"].Value).ToString();
-            this.hyperlinkButton3.Content = node.SelectSingleNode(".//li[4]/div[2]").InnerText;
-            this.goodlink3 = (node.SelectSingleNode(".//li[4]/div[2]").ChildNodes[0].Attributes["href"].Value).ToString();
-            this.hyperlinkButton4.Content = node.SelectSingleNode(".//li[5]/div[2]").InnerText;
-            this.goodlink4 = (node.SelectSingleNode(".//li[5]/div[2]").ChildNodes[0].Attributes["href"].Value).ToString();
-            this.hyperlinkButton5.Content = node.SelectSingleNode(".//li[6]/div[2]").InnerText;
-            this.goodlink5 = (node.SelectSingleNode(".//li[6]/div[2]").ChildNodes[0].Attributes["href"].Value).ToString();
-            this.hyperlinkButton6.Content = node.SelectSingleNode(".//li[7]/div[2]").InnerText;
-            this.goodlink6 = (node.SelectSingleNode(".//li[7]/div[2]").ChildNodes[0].Attributes["href"].Value).ToString();
-            this.hyperlinkButton7.Content = node.SelectSingleNode(".//li[8]/div[2]").InnerText;
-            this.goodlink7 = (node.SelectSingleNode(".//li[8]/div[2]").ChildNodes[0].Attributes["href"].Value).ToString();
-            this.hyperlinkButton8.Content = node.SelectSingleNode(".//li[9]/div[2]").InnerText;
-            this.goodlink8 = (node.SelectSingleNode(".//li[9]/div[2]").ChildNodes[0].Attributes["href"].Value).ToString();
-            this.hyperlinkButton9.Content = node.SelectSingleNode(".//li[10]/div[2]").InnerText;
-            this.goodlink9 = (node.SelectSingleNode(".//li[10]/div[2]").ChildNodes[0].Attributes["href"].Value).ToString();
-            this.hyperlinkButton10.Content = node.SelectSingleNode(".//li[11]/div[2]").InnerText;
-            this.goodlink10 = (node.SelectSingleNode(".//li[11]/div[2]").ChildNodes[0].Attributes["href"].Value).ToString();
+            this.hyperlinkButton1.Content = node.SelectSingleNode(".//li[2]/div[2]/a").InnerText;
+            // The title and link are read from the anchor inside the entry's second div, so
+            // whitespace before it does not matter.
+            this.goodlink1 = (node.SelectSingleNode(".//li[2]/div[2]/a").Attributes["href"].Value).ToString();
+            this.hyperlinkButton2.Content = node.SelectSingleNode(".//li[3]/div[2]/a").InnerText;
+            this.goodlink2 = (node.SelectSingleNode(".//li[3]/div[2]/a").Attributes["href"].Value).ToString();
+            this.hyperlinkButton3.Content = node.SelectSingleNode(".//li[4]/div[2]/a").InnerText;
+            this.goodlink3 = (node.SelectSingleNode(".//li[4]/div[2]/a").Attributes["href"].Value).ToString();
+            this.hyperlinkButton4.Content = node.SelectSingleNode(".//li[5]/div[2]/a").InnerText;
+            this.goodlink4 = (node.SelectSingleNode(".//li[5]/div[2]/a").Attributes["href"].Value).ToString();
+            this.hyperlinkButton5.Content = node.SelectSingleNode(".//li[6]/div[2]/a").InnerText;
+            this.goodlink5 = (node.SelectSingleNode(".//li[6]/div[2]/a").Attributes["href"].Value).ToString();
+            this.hyperlinkButton6.Content = node.SelectSingleNode(".//li[7]/div[2]/a").InnerText;
+            this.goodlink6 = (node.SelectSingleNode(".//li[7]/div[2]/a").Attributes["href"].Value).ToString();
+            this.hyperlinkButton7.Content = node.SelectSingleNode(".//li[8]/div[2]/a").InnerText;
+            this.goodlink7 = (node.SelectSingleNode(".//li[8]/div[2]/a").Attributes["href"].Value).ToString();
+            this.hyperlinkButton8.Content = node.SelectSingleNode(".//li[9]/div[2]/a").InnerText;
+            this.goodlink8 = (node.SelectSingleNode(".//li[9]/div[2]/a").Attributes["href"].Value).ToString();
+            this.hyperlinkButton9.Content = node.SelectSingleNode(".//li[10]/div[2]/a").InnerText;
+            this.goodlink9 = (node.SelectSingleNode(".//li[10]/div[2]/a").Attributes["href"].Value).ToString();
+            this.hyperlinkButton10.Content = node.SelectSingleNode(".//li[11]/div[2]/a").InnerText;
+            this.goodlink10 = (node.SelectSingleNode(".//li[11]/div[2]/a").Attributes["href"].Value).ToString();
         }
 
         /// <summary>
@@ -234,7 +235,7 @@ namespace WinDou.WinDou
             doc.LoadHtml(result);
             HtmlNode node = doc.GetElementbyId("listCont1");
             this.nABlock1.Text = node.SelectSingleNode(".//li[1]/span").InnerText;
-            // Unlike the first list, this one selects the anchor by path (div[2]/a), so whitespace
+            // As in the first list, the anchor is selected by path (div[2]/a), so whitespace
             // before it does not matter.
             this.hyperlinkButton11.Content = node.SelectSingleNode(".//li[2]/div[2]/a").InnerText;
             this.seallink1 = (node.SelectSingleNode(".//li[2]/div[2]/a").Attributes["href"].Value).ToString();

@@ -46,7 +46,8 @@ namespace Server
 
         /// <summary>
         /// The chart: a table per new film under div.indent, then two ranked lists (#listCont2,
-        /// #listCont1), each a heading li and ten li whose second div holds only the link.
+        /// #listCont1), each a heading li and ten li whose second div holds a line break and the
+        /// link, as the real page's markup has.
         /// </summary>
         string Chart()
         {
@@ -74,7 +75,7 @@ namespace Server
                     string[] parts = item.Split('=');
                     Film f = site.Film(parts[0]);
                     string gross = parts.Length > 1 ? $"<span>{parts[1]}</span>" : "";
-                    html.Append($"<li><div class=\"no\">{++place}</div><div class=\"name\"><a href=\"{MovieUrl}subject/{f.Id}/\">{f.Title}</a></div>{gross}</li>\n");
+                    html.Append($"<li><div class=\"no\">{++place}</div><div class=\"name\">\n<a href=\"{MovieUrl}subject/{f.Id}/\">{f.Title}</a></div>{gross}</li>\n");
                 }
                 html.Append("</ul></div>\n");
             }
