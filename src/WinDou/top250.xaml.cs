@@ -72,8 +72,14 @@ namespace WinDou.WinDou
         /// </summary>
         private void webClenet_DownloadStringCompleted1(object sender, DownloadStringCompletedEventArgs e)
         {
-            // Reading e.Result rethrows the download's error if the request failed or was
-            // cancelled. The parsing below therefore only runs on a successful response.
+            // Reading e.Result would rethrow the download's error if the request failed or was
+            // cancelled, so then only the indicators are hidden and the tab stays empty.
+            if (e.Error != null)
+            {
+                progressBar1.Visibility = Visibility.Collapsed;
+                LoadingText1.Visibility = Visibility.Collapsed;
+                return;
+            }
             string result = e.Result;
             HtmlDocument htmlDocument = new HtmlDocument();//解析html的类
             htmlDocument.LoadHtml(result);
@@ -132,6 +138,12 @@ namespace WinDou.WinDou
         /// </summary>
         private void webClenet_DownloadStringCompleted2(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                progressBar2.Visibility = Visibility.Collapsed;
+                LoadingText2.Visibility = Visibility.Collapsed;
+                return;
+            }
             string result = e.Result;
             HtmlDocument htmlDocument = new HtmlDocument();//解析html的类
             htmlDocument.LoadHtml(result);
@@ -167,6 +179,12 @@ namespace WinDou.WinDou
         /// </summary>
         private void webClenet_DownloadStringCompleted3(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                progressBar3.Visibility = Visibility.Collapsed;
+                LoadingText3.Visibility = Visibility.Collapsed;
+                return;
+            }
             string result = e.Result;
             HtmlDocument htmlDocument = new HtmlDocument();//解析html的类
             htmlDocument.LoadHtml(result);
@@ -202,6 +220,12 @@ namespace WinDou.WinDou
         /// </summary>
         private void webClenet_DownloadStringCompleted4(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                progressBar4.Visibility = Visibility.Collapsed;
+                LoadingText4.Visibility = Visibility.Collapsed;
+                return;
+            }
             string result = e.Result;
             HtmlDocument htmlDocument = new HtmlDocument();//解析html的类
             htmlDocument.LoadHtml(result);
@@ -237,6 +261,12 @@ namespace WinDou.WinDou
         /// </summary>
         private void webClenet_DownloadStringCompleted5(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                progressBar5.Visibility = Visibility.Collapsed;
+                LoadingText5.Visibility = Visibility.Collapsed;
+                return;
+            }
             string result = e.Result;
             HtmlDocument htmlDocument = new HtmlDocument();//解析html的类
             htmlDocument.LoadHtml(result);
@@ -272,6 +302,12 @@ namespace WinDou.WinDou
         /// </summary>
         private void webClenet_DownloadStringCompleted6(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                progressBar6.Visibility = Visibility.Collapsed;
+                LoadingText6.Visibility = Visibility.Collapsed;
+                return;
+            }
             string result = e.Result;
             HtmlDocument htmlDocument = new HtmlDocument();//解析html的类
             htmlDocument.LoadHtml(result);
@@ -307,6 +343,12 @@ namespace WinDou.WinDou
         /// </summary>
         private void webClenet_DownloadStringCompleted7(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                progressBar7.Visibility = Visibility.Collapsed;
+                LoadingText7.Visibility = Visibility.Collapsed;
+                return;
+            }
             string result = e.Result;
             HtmlDocument htmlDocument = new HtmlDocument();//解析html的类
             htmlDocument.LoadHtml(result);
@@ -342,6 +384,12 @@ namespace WinDou.WinDou
         /// </summary>
         private void webClenet_DownloadStringCompleted8(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                progressBar8.Visibility = Visibility.Collapsed;
+                LoadingText8.Visibility = Visibility.Collapsed;
+                return;
+            }
             string result = e.Result;
             HtmlDocument htmlDocument = new HtmlDocument();//解析html的类
             htmlDocument.LoadHtml(result);
@@ -377,6 +425,12 @@ namespace WinDou.WinDou
         /// </summary>
         private void webClenet_DownloadStringCompleted9(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                progressBar9.Visibility = Visibility.Collapsed;
+                LoadingText9.Visibility = Visibility.Collapsed;
+                return;
+            }
             string result = e.Result;
             HtmlDocument htmlDocument = new HtmlDocument();//解析html的类
             htmlDocument.LoadHtml(result);
@@ -412,6 +466,12 @@ namespace WinDou.WinDou
         /// </summary>
         private void webClenet_DownloadStringCompleted10(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                progressBar10.Visibility = Visibility.Collapsed;
+                LoadingText10.Visibility = Visibility.Collapsed;
+                return;
+            }
             string result = e.Result;
             HtmlDocument htmlDocument = new HtmlDocument();//解析html的类
             htmlDocument.LoadHtml(result);
@@ -455,10 +515,10 @@ namespace WinDou.WinDou
             {
                 if (myPivot.SelectedItem == pivot1)
                 {
-                    // The list box's item count is the only guard against fetching again. It stays
-                    // 0 until the response is parsed, so returning to this tab before then starts
-                    // a second download and binds a new collection.
-                    if (toplistBox1.Items.Count == 0)
+                    // The tab is fetched while its list is empty and no download of it is running:
+                    // the progress bar shows until the response is handled, so returning to this
+                    // tab before then does not start a second download.
+                    if (toplistBox1.Items.Count == 0 && progressBar1.Visibility == Visibility.Collapsed)
                     {
                         progressBar1.Visibility = Visibility.Visible;
                         LoadingText1.Visibility = Visibility.Visible;
@@ -482,7 +542,7 @@ namespace WinDou.WinDou
                 }
                 if (myPivot.SelectedItem == pivot2)
                 {
-                    if (toplistBox2.Items.Count == 0)
+                    if (toplistBox2.Items.Count == 0 && progressBar2.Visibility == Visibility.Collapsed)
                     {
                         progressBar2.Visibility = Visibility.Visible;
                         LoadingText2.Visibility = Visibility.Visible;
@@ -496,7 +556,7 @@ namespace WinDou.WinDou
                 }
                 if (myPivot.SelectedItem == pivot3)
                 {
-                    if (toplistBox3.Items.Count == 0)
+                    if (toplistBox3.Items.Count == 0 && progressBar3.Visibility == Visibility.Collapsed)
                     {
                         progressBar3.Visibility = Visibility.Visible;
                         LoadingText3.Visibility = Visibility.Visible;
@@ -510,7 +570,7 @@ namespace WinDou.WinDou
                 }
                 if (myPivot.SelectedItem == pivot4)
                 {
-                    if (toplistBox4.Items.Count == 0)
+                    if (toplistBox4.Items.Count == 0 && progressBar4.Visibility == Visibility.Collapsed)
                     {
                         progressBar4.Visibility = Visibility.Visible;
                         LoadingText4.Visibility = Visibility.Visible;
@@ -524,7 +584,7 @@ namespace WinDou.WinDou
                 }
                 if (myPivot.SelectedItem == pivot5)
                 {
-                    if (toplistBox5.Items.Count == 0)
+                    if (toplistBox5.Items.Count == 0 && progressBar5.Visibility == Visibility.Collapsed)
                     {
                         progressBar5.Visibility = Visibility.Visible;
                         LoadingText5.Visibility = Visibility.Visible;
@@ -538,7 +598,7 @@ namespace WinDou.WinDou
                 }
                 if (myPivot.SelectedItem == pivot6)
                 {
-                    if (toplistBox6.Items.Count == 0)
+                    if (toplistBox6.Items.Count == 0 && progressBar6.Visibility == Visibility.Collapsed)
                     {
                         progressBar6.Visibility = Visibility.Visible;
                         LoadingText6.Visibility = Visibility.Visible;
@@ -552,7 +612,7 @@ namespace WinDou.WinDou
                 }
                 if (myPivot.SelectedItem == pivot7)
                 {
-                    if (toplistBox7.Items.Count == 0)
+                    if (toplistBox7.Items.Count == 0 && progressBar7.Visibility == Visibility.Collapsed)
                     {
                         progressBar7.Visibility = Visibility.Visible;
                         LoadingText7.Visibility = Visibility.Visible;
@@ -566,7 +626,7 @@ namespace WinDou.WinDou
                 }
                 if (myPivot.SelectedItem == pivot8)
                 {
-                    if (toplistBox8.Items.Count == 0)
+                    if (toplistBox8.Items.Count == 0 && progressBar8.Visibility == Visibility.Collapsed)
                     {
                         progressBar8.Visibility = Visibility.Visible;
                         LoadingText8.Visibility = Visibility.Visible;
@@ -580,7 +640,7 @@ namespace WinDou.WinDou
                 }
                 if (myPivot.SelectedItem == pivot9)
                 {
-                    if (toplistBox9.Items.Count == 0)
+                    if (toplistBox9.Items.Count == 0 && progressBar9.Visibility == Visibility.Collapsed)
                     {
                         progressBar9.Visibility = Visibility.Visible;
                         LoadingText9.Visibility = Visibility.Visible;
@@ -594,7 +654,7 @@ namespace WinDou.WinDou
                 }
                 if (myPivot.SelectedItem == pivot10)
                 {
-                    if (toplistBox10.Items.Count == 0)
+                    if (toplistBox10.Items.Count == 0 && progressBar10.Visibility == Visibility.Collapsed)
                     {
                         progressBar10.Visibility = Visibility.Visible;
                         LoadingText10.Visibility = Visibility.Visible;
@@ -640,6 +700,7 @@ namespace WinDou.WinDou
                 // collectionID is always sent empty from this page. The detail page receives both
                 // keys anyway.
                 NavigationService.Navigate(new Uri("/WinDou/MovieDetail.xaml?movieID=" + movieID + "&collectionID=" + collectionID, UriKind.Relative));
+                toplistBox1.SelectedIndex = -1;
             }
         }
 
@@ -661,6 +722,7 @@ namespace WinDou.WinDou
                 }
 
                 NavigationService.Navigate(new Uri("/WinDou/MovieDetail.xaml?movieID=" + movieID + "&collectionID=" + collectionID, UriKind.Relative));
+                toplistBox10.SelectedIndex = -1;
             }
         }
 
@@ -682,6 +744,7 @@ namespace WinDou.WinDou
                 }
 
                 NavigationService.Navigate(new Uri("/WinDou/MovieDetail.xaml?movieID=" + movieID + "&collectionID=" + collectionID, UriKind.Relative));
+                toplistBox9.SelectedIndex = -1;
             }
         }
 
@@ -703,6 +766,7 @@ namespace WinDou.WinDou
                 }
 
                 NavigationService.Navigate(new Uri("/WinDou/MovieDetail.xaml?movieID=" + movieID + "&collectionID=" + collectionID, UriKind.Relative));
+                toplistBox8.SelectedIndex = -1;
             }
         }
 
@@ -724,6 +788,7 @@ namespace WinDou.WinDou
                 }
 
                 NavigationService.Navigate(new Uri("/WinDou/MovieDetail.xaml?movieID=" + movieID + "&collectionID=" + collectionID, UriKind.Relative));
+                toplistBox7.SelectedIndex = -1;
             }
         }
 
@@ -745,6 +810,7 @@ namespace WinDou.WinDou
                 }
 
                 NavigationService.Navigate(new Uri("/WinDou/MovieDetail.xaml?movieID=" + movieID + "&collectionID=" + collectionID, UriKind.Relative));
+                toplistBox6.SelectedIndex = -1;
             }
         }
 
@@ -766,6 +832,7 @@ namespace WinDou.WinDou
                 }
 
                 NavigationService.Navigate(new Uri("/WinDou/MovieDetail.xaml?movieID=" + movieID + "&collectionID=" + collectionID, UriKind.Relative));
+                toplistBox5.SelectedIndex = -1;
             }
         }
 
@@ -787,6 +854,7 @@ namespace WinDou.WinDou
                 }
 
                 NavigationService.Navigate(new Uri("/WinDou/MovieDetail.xaml?movieID=" + movieID + "&collectionID=" + collectionID, UriKind.Relative));
+                toplistBox4.SelectedIndex = -1;
             }
         }
 
@@ -808,6 +876,7 @@ namespace WinDou.WinDou
                 }
 
                 NavigationService.Navigate(new Uri("/WinDou/MovieDetail.xaml?movieID=" + movieID + "&collectionID=" + collectionID, UriKind.Relative));
+                toplistBox3.SelectedIndex = -1;
             }
         }
 
@@ -829,6 +898,7 @@ namespace WinDou.WinDou
                 }
 
                 NavigationService.Navigate(new Uri("/WinDou/MovieDetail.xaml?movieID=" + movieID + "&collectionID=" + collectionID, UriKind.Relative));
+                toplistBox2.SelectedIndex = -1;
             }
         }
 
