@@ -1,3 +1,6 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace WinDou.Tests
@@ -51,7 +54,13 @@ namespace WinDou.Tests
             Assert.Contains("watchedListbox: 41 items", Do("scroll watchedListbox"));
             Assert.Contains("toast: 没有更多结果了", Do("scroll watchedListbox"));
 
-            string screen = Do("type searchMovieTextbox 星", "tap searchButton2");
+            // 42 results: the bottom after the page from 41 shows the end at once.
+            Assert.Contains("watchedListbox: 42 items", Do("type searchMovieTextbox 梦", "tap searchButton2", "scroll watchedListbox", "scroll watchedListbox"));
+            string screen = Do("scroll watchedListbox");
+            Assert.Contains("toast: 没有更多结果了", screen);
+            Assert.DoesNotContain("progressBar4", screen);
+
+            screen = Do("type searchMovieTextbox 星", "tap searchButton2");
             Assert.Contains("watchedListbox: 20 items", screen);
             Assert.Contains("0: id=http://api.douban.com/movie/subject/1300026;", screen);
             Assert.Contains(Detail + "1300026&collectionID=", Do("select watchedListbox 0"));
@@ -64,6 +73,20 @@ namespace WinDou.Tests
             Assert.Contains("findPeopleListbox: 20 items", screen);
             Assert.Contains("40 items", Do("scroll findPeopleListbox"));
             Assert.Contains("== UserDetail /WinDou/UserDetail.xaml?userid=1000140", Do("select findPeopleListbox 39"));
+        }
+
+        [Fact]
+        public void PeopleSearchLoadsEachPageOnceAndEndsWithOneToast()
+        {
+            Do("tap searchButton", "select Pivot 1", "type input a", "tap searchButton");
+            // Two scrolls at once: the second comes while the first one's page is loading.
+            Parallel.Invoke(() => phone.Do("scroll findPeopleListbox"), () => phone.Do("scroll findPeopleListbox"));
+            Assert.Contains("findPeopleListbox: 40 items", Do("show"));
+            Assert.Contains("findPeopleListbox: 43 items", Do("scroll findPeopleListbox"));
+            string screen = Do("scroll findPeopleListbox");
+            Assert.Contains("toast: 没有更多结果了", screen);
+            Assert.DoesNotContain("progressBar2", screen);
+            Assert.Single(Regex.Matches(Do("select findPeopleListbox 0", "back", "scroll findPeopleListbox"), "toast:"));
         }
 
         [Fact]

@@ -33,6 +33,8 @@ namespace WinDou.WinDou
         private int moviestartIndex = 1;
         private int watchNum = 0;
         private int movieNum = 0;
+        private bool loadingPeople;
+        private bool loadingMovies;
         public searchPage()
         {
             InitializeComponent();
@@ -158,10 +160,19 @@ namespace WinDou.WinDou
             request.AddParameter("max-results", maxResults);
             client.ExecuteAsync(request, response =>
             {
+                if (response.StatusCode != HttpStatusCode.OK)
+                {
+                    LoadingText.Visibility = Visibility.Collapsed;
+                    progressBar1.Visibility = Visibility.Collapsed;
+                    progressBar2.Visibility = Visibility.Collapsed;
+                    loadingPeople = false;
+                    return;
+                }
                 string result = response.Content;
-                // The response body is parsed directly. An empty or non-XML body makes
-                // XDocument.Parse throw.
+                // The body of a successful reply is parsed directly. A body that is not XML
+                // makes XDocument.Parse throw.
                 watchListXML(result, watch);
+                loadingPeople = false;
             }
                  );
         }
@@ -176,15 +187,16 @@ namespace WinDou.WinDou
                 double currentvalue = (double)value;
                 double maxvalue = (double)max;
                 // The load fires once the thumb is within one unit of the maximum, so an exact
-                // match with the bottom is not needed.
+                // match with the bottom is not needed. Nothing happens while the previous page is
+                // still loading.
                 maxvalue = maxvalue - 1;
-                if (currentvalue >= maxvalue)
+                if (currentvalue >= maxvalue && !loadingPeople)
                 {
                     // Paging is 1-based, and each step adds 20 to match maxResults. For example,
                     // with watchNum = 45 the requests start at 1, 21 and 41, and the next step to
                     // 61 is refused. watchNum stays 0 until the first response has been parsed, so
                     // scrolling before then always reports no more results.
-                    if(peoplestartIndex>= watchNum)
+                    if(peoplestartIndex + 20 > watchNum)
                     {
                         ToastPrompt ToastPrompt = new ToastPrompt();
                         ToastPrompt.Message = "没有更多结果了";
@@ -200,6 +212,7 @@ namespace WinDou.WinDou
                         // The index must advance before searchPeople runs, because the request
                         // reads peoplestartIndex when it is built.
                         peoplestartIndex = peoplestartIndex + 20;
+                        loadingPeople = true;
                         searchPeople();
                         progressBar2.Visibility = Visibility.Visible;
                     }
@@ -218,9 +231,9 @@ namespace WinDou.WinDou
                 double maxvalue = (double)max;
 
                 maxvalue = maxvalue - 1;
-                if (currentvalue >= maxvalue)
+                if (currentvalue >= maxvalue && !loadingMovies)
                 {
-                    if (moviestartIndex >= movieNum)
+                    if (moviestartIndex + 20 > movieNum)
                     {
                         ToastPrompt ToastPrompt = new ToastPrompt();
                         ToastPrompt.Message = "没有更多结果了";
@@ -239,12 +252,14 @@ namespace WinDou.WinDou
                             // request or the unsigned one. Both read moviestartIndex, so it is
                             // advanced first.
                             moviestartIndex = moviestartIndex + 20;
+                            loadingMovies = true;
                             searchMovie();
                             progressBar4.Visibility = Visibility.Visible;
                         }
                         else
                         {
                             moviestartIndex = moviestartIndex + 20;
+                            loadingMovies = true;
                             searchMovie1();
                             progressBar4.Visibility = Visibility.Visible;
                         }
@@ -370,8 +385,17 @@ namespace WinDou.WinDou
             request.AddParameter("max-results", maxResults);
             client.ExecuteAsync(request, response =>
             {
+                if (response.StatusCode != HttpStatusCode.OK)
+                {
+                    LoadingText1.Visibility = Visibility.Collapsed;
+                    progressBar3.Visibility = Visibility.Collapsed;
+                    progressBar4.Visibility = Visibility.Collapsed;
+                    loadingMovies = false;
+                    return;
+                }
                 string result = response.Content;
                 searchMovieXML(result);
+                loadingMovies = false;
             }
     );
         }
@@ -390,8 +414,17 @@ namespace WinDou.WinDou
             request.AddParameter("max-results", maxResults);
             client.ExecuteAsync(request, response =>
             {
+                if (response.StatusCode != HttpStatusCode.OK)
+                {
+                    LoadingText1.Visibility = Visibility.Collapsed;
+                    progressBar3.Visibility = Visibility.Collapsed;
+                    progressBar4.Visibility = Visibility.Collapsed;
+                    loadingMovies = false;
+                    return;
+                }
                 string result = response.Content;
                 searchMovieXML(result);
+                loadingMovies = false;
             }
     );
         }
@@ -511,6 +544,7 @@ namespace WinDou.WinDou
                     }
                 }
                 NavigationService.Navigate(new Uri("/WinDou/UserDetail.xaml?userid=" + temp, UriKind.Relative));
+                findPeopleListbox.SelectedIndex = -1;
             }
         }
         private void watchedListbox_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -543,6 +577,7 @@ namespace WinDou.WinDou
                     }
                 }
                 NavigationService.Navigate(new Uri("/WinDou/MovieDetail.xaml?movieID=" + temp+"&collectionID="+temp2, UriKind.Relative));
+                watchedListbox.SelectedIndex = -1;
             }
         }
         private void findPeopleListbox_Loaded(object sender, RoutedEventArgs e)
@@ -553,7 +588,8 @@ namespace WinDou.WinDou
             foreach (ScrollBar element in elements)
             {
                 // Each ScrollBar found gets the handler, so a list with both bars reacts to either
-                // one. Loading the list a second time attaches the handler again.
+                // one. Loading the list a second time detaches it first, so it runs once a change.
+                element.ValueChanged -= verticalScrollBar_ValueChanged;
                 element.ValueChanged += verticalScrollBar_ValueChanged;
                        
             }
@@ -563,6 +599,7 @@ namespace WinDou.WinDou
             List<ScrollBar> elements = GetVisualChildCollection<ScrollBar>(watchedListbox); 
             foreach (ScrollBar element in elements)
             {
+                element.ValueChanged -= verticalScrollBar_ValueChanged1;
                 element.ValueChanged += verticalScrollBar_ValueChanged1;
 
             }
