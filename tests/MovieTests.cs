@@ -1,3 +1,5 @@
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace WinDou.Tests
@@ -18,6 +20,24 @@ namespace WinDou.Tests
             screen = Do("select watchingListbox 0");
             Assert.Contains("== MovieDetail /WinDou/MovieDetail.xaml?movieID=3793023&collectionID=7021", screen);
             Assert.Contains("ifMark: 我在看这部电影", screen);
+        }
+
+        [Fact]
+        public void MyFilmsLoadEachPageOnceAndAMissingMemberStopsLoading()
+        {
+            string screen = Do("open /WinDou/MoviePage.xaml?othersmovie=1&userID=nobody&pivotID=0");
+            Assert.DoesNotContain("progressBar1", screen);
+            Assert.DoesNotContain("LoadingText", screen);
+
+            Do("back");
+            SignIn();
+            Do("tap movieButton");
+            // Two scrolls at once: the second comes while the first one's page is loading.
+            var screens = new string[2];
+            Parallel.Invoke(() => screens[0] = phone.Do("scroll watchedListbox"), () => screens[1] = phone.Do("scroll watchedListbox"));
+            Assert.DoesNotContain("toast", screens[0] + screens[1]);
+            Assert.Contains("watchedListbox: 15 items", Do("show"));
+            Assert.Single(Regex.Matches(Do("select watchedListbox 0", "back", "scroll watchedListbox"), "toast:"));
         }
 
         [Fact]

@@ -57,6 +57,10 @@ namespace WinDou.WinDou
         private int totalWish = 0;
         private int totalWatching = 0;
 
+        private bool loadingWatched;
+        private bool loadingWish;
+        private bool loadingWatching;
+
         private IsolatedStorageSettings settings = IsolatedStorageSettings.ApplicationSettings;
         
         public MoviePage()
@@ -217,19 +221,27 @@ namespace WinDou.WinDou
             request.AddParameter("cat", "movie");
             request.AddParameter("status", "watched");
 
-            // The response body goes straight to the parser, whatever the status code.
+            // A failed request only hides this list's loading indicators.
             client.ExecuteAsync(request, (response) =>
             {
+                if (response.StatusCode != HttpStatusCode.OK)
+                {
+                    LoadingText.Visibility = Visibility.Collapsed;
+                    progressBar1.Visibility = Visibility.Collapsed;
+                    progressBar2.Visibility = Visibility.Collapsed;
+                    loadingWatched = false;
+                    return;
+                }
                 string Http = response.Content;
 
                 watchMovieXML(Http);
-                
+                loadingWatched = false;
             });
         }
 
         private void watchMovieXML(string XMLfile)
         {
-            // Parse throws on empty or non-XML content, such as the body of a failed request.
+            // Parse throws on empty or non-XML content; a failed request does not get here.
             XDocument xdoc = XDocument.Parse(XMLfile);
             XNamespace nsAtom = "http://www.w3.org/2005/Atom";
             XNamespace ns = "http://www.douban.com/xmlns/";
@@ -404,10 +416,18 @@ namespace WinDou.WinDou
 
             client.ExecuteAsync(request, (response) =>
             {
+                if (response.StatusCode != HttpStatusCode.OK)
+                {
+                    LoadingText1.Visibility = Visibility.Collapsed;
+                    progressBar3.Visibility = Visibility.Collapsed;
+                    progressBar4.Visibility = Visibility.Collapsed;
+                    loadingWish = false;
+                    return;
+                }
                 string Http = response.Content;
 
                 wishMovieXML(Http);
-                
+                loadingWish = false;
             });
         }
 
@@ -538,10 +558,18 @@ namespace WinDou.WinDou
 
             client.ExecuteAsync(request, (response) =>
             {
+                if (response.StatusCode != HttpStatusCode.OK)
+                {
+                    LoadingText2.Visibility = Visibility.Collapsed;
+                    progressBar5.Visibility = Visibility.Collapsed;
+                    progressBar6.Visibility = Visibility.Collapsed;
+                    loadingWatching = false;
+                    return;
+                }
                 string Http = response.Content;
 
                 watchingMoiveXML(Http);
-                
+                loadingWatching = false;
             });
         }
 
@@ -684,10 +712,12 @@ namespace WinDou.WinDou
         private void watchedListbox_Loaded(object sender, RoutedEventArgs e)
         {
             // The ScrollBar exists only once the ListBox template has been applied, which is why
-            // it is looked up in Loaded rather than in the constructor.
+            // it is looked up in Loaded rather than in the constructor. Loaded comes again on
+            // each return to this page, so the handler is detached before it is attached.
             List<ScrollBar> result = GetVisualChildCollection<ScrollBar>(watchedListbox);
             foreach (ScrollBar sb in result)
             {
+                sb.ValueChanged -=new RoutedPropertyChangedEventHandler<double>(verticalScrollBar_ValueChanged);
                 sb.ValueChanged +=new RoutedPropertyChangedEventHandler<double>(verticalScrollBar_ValueChanged);
             }
         }
@@ -697,6 +727,7 @@ namespace WinDou.WinDou
             List<ScrollBar> result = GetVisualChildCollection<ScrollBar>(wishListbox);
             foreach (ScrollBar sb in result)
             {
+                sb.ValueChanged -=new RoutedPropertyChangedEventHandler<double>(verticalScrollBar_ValueChanged1);
                 sb.ValueChanged +=new RoutedPropertyChangedEventHandler<double>(verticalScrollBar_ValueChanged1);
             }
         }
@@ -706,6 +737,7 @@ namespace WinDou.WinDou
             List<ScrollBar> result = GetVisualChildCollection<ScrollBar>(watchingListbox);
             foreach (ScrollBar sb in result)
             {
+                sb.ValueChanged -= new RoutedPropertyChangedEventHandler<double>(verticalScrollBar_ValueChanged2);
                 sb.ValueChanged += new RoutedPropertyChangedEventHandler<double>(verticalScrollBar_ValueChanged2);
             }
         }
@@ -724,14 +756,15 @@ namespace WinDou.WinDou
             {
                 double doulValue;
 	            doulValue=(double)value;
-	            // Subtracting 1 lets a position just short of the end count as the end.
+	            // Subtracting 1 lets a position just short of the end count as the end. Nothing
+	            // happens while the previous page is still loading.
 	            MaxValue=(double)maximum-1;
-                if (doulValue >= MaxValue)
+                if (doulValue >= MaxValue && !loadingWatched)
 	            {
 		            // The start index is 1-based and grows by 12 per page. With a total of 30,
-		            // requests start at 1, 13, 25 and then 37. Once the index is 37, the next
-		            // scroll to the end shows this toast instead of fetching.
-		            if(watchedMovieStartindex>=totalWatched)//超過電影數
+		            // requests start at 1, 13 and 25. The next start, 37, passes the total, so the
+		            // next scroll to the end shows this toast instead of fetching.
+		            if(watchedMovieStartindex+12>totalWatched)//超過電影數
                     {
                         ToastPrompt toast = new ToastPrompt();
                         toast.Message = "没有更多条目了...";
@@ -747,6 +780,7 @@ namespace WinDou.WinDou
                         // The step of 12 must equal MovieMaxresults, or pages will overlap or skip
                         // entries.
                         watchedMovieStartindex=watchedMovieStartindex+12;
+                        loadingWatched = true;
                         // A non-empty userID means another member's lists are shown, so paging
                         // continues for that member rather than the signed-in user.
                         if (userID != "")
@@ -777,9 +811,9 @@ namespace WinDou.WinDou
                 double doulValue;
                 doulValue = (double)value;
                 MaxValue = (double)maximum-1;
-                if (doulValue >= MaxValue)
+                if (doulValue >= MaxValue && !loadingWish)
                 {
-                    if (wishMovieStartindex >= totalWish)//超過電影數
+                    if (wishMovieStartindex + 12 > totalWish)//超過電影數
                     {
                         ToastPrompt toast = new ToastPrompt();
                         toast.Message = "没有更多条目了...";
@@ -794,6 +828,7 @@ namespace WinDou.WinDou
                     {
                         // The step of 12 must equal MovieMaxresults.
                         wishMovieStartindex = wishMovieStartindex + 12;
+                        loadingWish = true;
                         if (userID != "")
                         {
                             getWishMovie(userID);
@@ -822,9 +857,9 @@ namespace WinDou.WinDou
                 double doulValue;
                 doulValue = (double)value;
                 MaxValue = (double)maximum - 1;
-                if (doulValue >= MaxValue)
+                if (doulValue >= MaxValue && !loadingWatching)
                 {
-                    if (watchingMovieStartindex >= totalWatching)//超過電影數
+                    if (watchingMovieStartindex + 12 > totalWatching)//超過電影數
                     {
                         ToastPrompt toast = new ToastPrompt();
                         toast.Message = "没有更多条目了...";
@@ -839,6 +874,7 @@ namespace WinDou.WinDou
                     {
                         // The step of 12 must equal MovieMaxresults.
                         watchingMovieStartindex = watchingMovieStartindex + 12;
+                        loadingWatching = true;
                         if (userID != "")
                         {
                             getWatchingMovie(userID);
@@ -915,6 +951,7 @@ namespace WinDou.WinDou
                     }
                 }
                 NavigationService.Navigate(new Uri("/WinDou/MovieDetail.xaml?movieID="+strID1+"&collectionID="+strCollectID, UriKind.Relative));
+                watchedListbox.SelectedIndex = -1;
             }
         }
 
@@ -948,6 +985,7 @@ namespace WinDou.WinDou
                     }
                 }
                 NavigationService.Navigate(new Uri("/WinDou/MovieDetail.xaml?movieID="+strID1+"&collectionID="+strCollectID, UriKind.Relative));
+                wishListbox.SelectedIndex = -1;
             }
         }
 
@@ -981,6 +1019,7 @@ namespace WinDou.WinDou
                     }
                 }
                 NavigationService.Navigate(new Uri("/WinDou/MovieDetail.xaml?movieID=" + strID1 + "&collectionID=" + strCollectID, UriKind.Relative));
+                watchingListbox.SelectedIndex = -1;
             }
         }
     }
