@@ -126,7 +126,8 @@ namespace WinDou.Tests
         public void AReviewShowsItsTextAndComments()
         {
             string screen = Do("tap topButton", "select toplistBox1 0", "select Pivot 1", "select reviewsListBox 0");
-            Assert.Contains("== reviewsPage /WinDou/reviewsPage.xaml?&reviewID=5001&title=希望是美好的事物", screen);
+            Assert.Contains("== reviewsPage /WinDou/reviewsPage.xaml?&reviewID=5001&title=" + Uri.EscapeDataString("希望是美好的事物"), screen);
+            Assert.Contains("reviewsContext: 希望是美好的事物", screen);
             Assert.Contains("reviewsTextBlock: 希望是美好的事物，也许是人间至善", screen);
             Assert.Contains("reviewsReviews: 4 items", screen);
             Assert.Contains("saying=蓝溪：说得太好了，希望永不消逝。", screen);
@@ -136,6 +137,16 @@ namespace WinDou.Tests
             Assert.Contains("time: 2012-04-28 20:10", screen);
             Assert.Contains("author: 达罗", screen);
             Assert.Contains("summary: 希望是美好的事物，也许是人间至善", screen);
+        }
+
+        [Fact]
+        public void AMissingFilmOrReviewHidesTheProgress()
+        {
+            string screen = Do("open /WinDou/MovieDetail.xaml?movieID=1&collectionID=");
+            Assert.DoesNotContain("(progress shown)", screen);
+            screen = Do("open /WinDou/reviewsPage.xaml?reviewID=1&title=无");
+            Assert.DoesNotContain("(progress shown)", screen);
+            Assert.DoesNotContain("error:", screen);
         }
     }
 }

@@ -46,12 +46,15 @@ namespace WinDou.Tests
             SignIn();
             Do("tap topButton", "select toplistBox1 22");
             Assert.Contains("statusTextBlock: 看过", Do("tap watchedButton"));
-            string screen = Do("tap star4", "type tagsTextBox 悬疑 经典", "type contentTextBox 反转精彩", "tap okButton");
+            string screen = Do("tap star4", "type tagsTextBox 悬疑 经典", "type contentTextBox 反转&精彩", "tap okButton");
             Assert.Contains("== MovieDetail /WinDou/MovieDetail.xaml?movieID=1296141&collectionID=7045&add=1", screen);
             Assert.Contains("ifMark: 我看过这部电影", screen);
             Assert.Contains("rating: ★★★★☆", screen);
             Assert.Contains("tags:  悬疑 经典", screen);
-            Assert.Contains("summary1: 反转精彩", screen);
+            Assert.Contains("summary1: 反转&精彩", screen);
+            screen = Do("tap change");
+            Assert.Contains("contentTextBox: [反转&精彩]", screen);
+            Assert.Contains("== MovieDetail", Do("back"));
             Assert.Contains("== top250", Do("back"));
         }
 

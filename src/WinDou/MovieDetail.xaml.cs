@@ -38,6 +38,7 @@ namespace WinDou.WinDou
         string Maxresults = "12";
         int Startindex = 1;
         int totalResults = 0;
+        bool loadingReviews;
         UCProgress gProgress = null;
         IsolatedStorageSettings settings = IsolatedStorageSettings.ApplicationSettings;
         public MovieDetail()
@@ -74,9 +75,9 @@ namespace WinDou.WinDou
                 getReviews();               
                 reviewsListBox.ItemsSource = reviews;
             }
-            // When "add" is present, the two entries before this page are dropped, so Back skips
-            // them.
-            if (NavigationContext.QueryString.ContainsKey("add"))
+            // When "add" is present, the two entries before this page are dropped on arrival, so
+            // Back skips them; coming back to this page drops nothing more.
+            if (e.NavigationMode == System.Windows.Navigation.NavigationMode.New && NavigationContext.QueryString.ContainsKey("add"))
             {
                 NavigationService.RemoveBackEntry();
                 NavigationService.RemoveBackEntry();
@@ -96,6 +97,10 @@ namespace WinDou.WinDou
 
             client.ExecuteAsync(request, response =>
             {
+                if (response.StatusCode != HttpStatusCode.OK)
+                {
+                    return;
+                }
                 string restRequest = response.Content;
                 collectionXML(restRequest);
 
@@ -104,8 +109,8 @@ namespace WinDou.WinDou
        
         private void collectionXML(string XMLfile)
         {
-            // This throws when the response body is empty or not XML, for example after a failed
-            // request.
+            // This throws when the response body is empty or not XML. A failed request does not
+            // get here.
             XDocument xdoc = XDocument.Parse(XMLfile);
             XNamespace aw = "http://www.w3.org/2005/Atom";
             XNamespace db = "http://www.douban.com/xmlns/";
@@ -201,6 +206,11 @@ namespace WinDou.WinDou
             }
             client.ExecuteAsync(request, response =>
             {
+                if (response.StatusCode != HttpStatusCode.OK)
+                {
+                    gProgress.HideProgress();
+                    return;
+                }
                 string restRequest = response.Content;                
                 MoiveXML(restRequest);
 
@@ -338,10 +348,18 @@ namespace WinDou.WinDou
             //无验证
             client.ExecuteAsync(request, response =>
             {
+                if (response.StatusCode != HttpStatusCode.OK)
+                {
+                    progressBar2.Visibility = System.Windows.Visibility.Collapsed;
+                    loadingReviews = false;
+                    return;
+                }
                 string restRequest = response.Content;
                 // Results are added to the same collection the list is bound to, so new pages
                 // appear under the earlier ones.
                 reviewsXML(restRequest, reviews);
+                progressBar2.Visibility = System.Windows.Visibility.Collapsed;
+                loadingReviews = false;
 
             });
         }
@@ -427,11 +445,13 @@ namespace WinDou.WinDou
         private void reviewsListBox_Loaded(object sender, System.Windows.RoutedEventArgs e)
         {           
             // The ListBox's ScrollBars exist only after its template loads, so they are looked up
-            // here. The handler is attached to every ScrollBar found, horizontal ones included.
+            // here. The handler is attached to every ScrollBar found, horizontal ones included,
+            // and detached first, because Loaded comes again on each return to this page.
             List<ScrollBar> scrollbars = GetVisualChildCollection<ScrollBar>(reviewsListBox);        
             
             foreach (ScrollBar sb in scrollbars)
             {
+                sb.ValueChanged -= new RoutedPropertyChangedEventHandler<double>(verticalScrollBar_ValueChanged);
                 sb.ValueChanged += new RoutedPropertyChangedEventHandler<double>(verticalScrollBar_ValueChanged);
             }
 
@@ -479,13 +499,14 @@ namespace WinDou.WinDou
             object maxValue = data.GetValue(RangeBase.MaximumProperty);
             if (value != null && maxValue != null)
             {
-                // Being within 1 of Maximum counts as reaching the bottom.
-                if ((double)value >= (double)maxValue - 1)
+                // Being within 1 of Maximum counts as reaching the bottom. Nothing happens while
+                // the previous page is still loading.
+                if ((double)value >= (double)maxValue - 1 && !loadingReviews)
                 {
-                    // Paging stops once the next start index reaches the total. With 30 reviews,
+                    // Paging stops once the next start index passes the total. With 30 reviews,
                     // pages start at 1, 13 and 25, and the next scroll to the bottom shows the
                     // toast.
-                    if (Startindex >= totalResults)
+                    if (Startindex + 12 > totalResults)
                     {
                         ToastPrompt toast = new ToastPrompt();
                         toast.Message = "没有更多影评了...";
@@ -501,7 +522,7 @@ namespace WinDou.WinDou
                         // The step must equal Maxresults (12) so pages neither overlap nor skip
                         // items.
                         Startindex += 12;
-
+                        loadingReviews = true;
                         getReviews();
 
                         progressBar2.Visibility = System.Windows.Visibility.Visible;
@@ -530,7 +551,8 @@ namespace WinDou.WinDou
                         ID += str.Substring(i, 1);
                     }
                 }
-                NavigationService.Navigate(new Uri("/WinDou/reviewsPage.xaml?&reviewID=" + ID + "&title=" + title, UriKind.Relative));
+                NavigationService.Navigate(new Uri("/WinDou/reviewsPage.xaml?&reviewID=" + ID + "&title=" + Uri.EscapeDataString(title), UriKind.Relative));
+                reviewsListBox.SelectedIndex = -1;
             }
         }
 
@@ -538,7 +560,7 @@ namespace WinDou.WinDou
         {
             // mark=1 opens the edit page with the current status, tags, notes and rating
             // prefilled. The new-mark buttons send mark=0 with only a status.
-            NavigationService.Navigate(new Uri("/WinDou/addCollection.xaml?mark=1&collectionID="+collectionID+"&status="+tranStatus+"&movieID="+movieID+"&tags="+tranTags+"&content="+tranContent+"&rate="+tranRate,UriKind.Relative));
+            NavigationService.Navigate(new Uri("/WinDou/addCollection.xaml?mark=1&collectionID="+collectionID+"&status="+tranStatus+"&movieID="+movieID+"&tags="+Uri.EscapeDataString(tranTags)+"&content="+Uri.EscapeDataString(tranContent)+"&rate="+tranRate,UriKind.Relative));
         }
 
         private void PhoneApplicationPage_BackKeyPress(object sender, System.ComponentModel.CancelEventArgs e)

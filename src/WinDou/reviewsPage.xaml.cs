@@ -66,6 +66,11 @@ namespace WinDou.WinDou
 
         private void webClenet_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                gProgress.HideProgress();
+                return;
+            }
             string reviewHTML = e.Result;
             HtmlDocument htmlDocment = new HtmlDocument();
             htmlDocment.LoadHtml(reviewHTML);
