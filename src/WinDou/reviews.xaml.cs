@@ -132,9 +132,9 @@ namespace WinDou.WinDou
                     }
                 }
                 tb.Text= str.Substring(0, a);
-                // Skips the character at the cut, so a newline or '。' used as the break is not
-                // carried forward.
-                str= str.Substring(a + 1);
+                // Skips the character at the cut only when it is the newline or '。' used as the
+                // break, so the break is not carried forward and a cut at 897 loses nothing.
+                str= str.Substring(str[a] == '\n' || str[a] == '。' ? a + 1 : a);
 
                 return str;
             }
