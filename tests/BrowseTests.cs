@@ -1,3 +1,6 @@
+using System;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace WinDou.Tests
@@ -51,7 +54,13 @@ namespace WinDou.Tests
             Assert.Contains("watchedListbox: 41 items", Do("scroll watchedListbox"));
             Assert.Contains("toast: 没有更多结果了", Do("scroll watchedListbox"));
 
-            string screen = Do("type searchMovieTextbox 星", "tap searchButton2");
+            // 42 results: the bottom after the page from 41 shows the end at once.
+            Assert.Contains("watchedListbox: 42 items", Do("type searchMovieTextbox 梦", "tap searchButton2", "scroll watchedListbox", "scroll watchedListbox"));
+            string screen = Do("scroll watchedListbox");
+            Assert.Contains("toast: 没有更多结果了", screen);
+            Assert.DoesNotContain("progressBar4", screen);
+
+            screen = Do("type searchMovieTextbox 星", "tap searchButton2");
             Assert.Contains("watchedListbox: 20 items", screen);
             Assert.Contains("0: id=http://api.douban.com/movie/subject/1300026;", screen);
             Assert.Contains(Detail + "1300026&collectionID=", Do("select watchedListbox 0"));
@@ -64,6 +73,20 @@ namespace WinDou.Tests
             Assert.Contains("findPeopleListbox: 20 items", screen);
             Assert.Contains("40 items", Do("scroll findPeopleListbox"));
             Assert.Contains("== UserDetail /WinDou/UserDetail.xaml?userid=1000140", Do("select findPeopleListbox 39"));
+        }
+
+        [Fact]
+        public void PeopleSearchLoadsEachPageOnceAndEndsWithOneToast()
+        {
+            Do("tap searchButton", "select Pivot 1", "type input a", "tap searchButton");
+            // Two scrolls at once: the second comes while the first one's page is loading.
+            Parallel.Invoke(() => phone.Do("scroll findPeopleListbox"), () => phone.Do("scroll findPeopleListbox"));
+            Assert.Contains("findPeopleListbox: 40 items", Do("show"));
+            Assert.Contains("findPeopleListbox: 43 items", Do("scroll findPeopleListbox"));
+            string screen = Do("scroll findPeopleListbox");
+            Assert.Contains("toast: 没有更多结果了", screen);
+            Assert.DoesNotContain("progressBar2", screen);
+            Assert.Single(Regex.Matches(Do("select findPeopleListbox 0", "back", "scroll findPeopleListbox"), "toast:"));
         }
 
         [Fact]
@@ -103,7 +126,8 @@ namespace WinDou.Tests
         public void AReviewShowsItsTextAndComments()
         {
             string screen = Do("tap topButton", "select toplistBox1 0", "select Pivot 1", "select reviewsListBox 0");
-            Assert.Contains("== reviewsPage /WinDou/reviewsPage.xaml?&reviewID=5001&title=希望是美好的事物", screen);
+            Assert.Contains("== reviewsPage /WinDou/reviewsPage.xaml?&reviewID=5001&title=" + Uri.EscapeDataString("希望是美好的事物"), screen);
+            Assert.Contains("reviewsContext: 希望是美好的事物", screen);
             Assert.Contains("reviewsTextBlock: 希望是美好的事物，也许是人间至善", screen);
             Assert.Contains("reviewsReviews: 4 items", screen);
             Assert.Contains("saying=蓝溪：说得太好了，希望永不消逝。", screen);
@@ -113,6 +137,16 @@ namespace WinDou.Tests
             Assert.Contains("time: 2012-04-28 20:10", screen);
             Assert.Contains("author: 达罗", screen);
             Assert.Contains("summary: 希望是美好的事物，也许是人间至善", screen);
+        }
+
+        [Fact]
+        public void AMissingFilmOrReviewHidesTheProgress()
+        {
+            string screen = Do("open /WinDou/MovieDetail.xaml?movieID=1&collectionID=");
+            Assert.DoesNotContain("(progress shown)", screen);
+            screen = Do("open /WinDou/reviewsPage.xaml?reviewID=1&title=无");
+            Assert.DoesNotContain("(progress shown)", screen);
+            Assert.DoesNotContain("error:", screen);
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace WinDou.Tests
@@ -21,17 +23,38 @@ namespace WinDou.Tests
         }
 
         [Fact]
+        public void MyFilmsLoadEachPageOnceAndAMissingMemberStopsLoading()
+        {
+            string screen = Do("open /WinDou/MoviePage.xaml?othersmovie=1&userID=nobody&pivotID=0");
+            Assert.DoesNotContain("progressBar1", screen);
+            Assert.DoesNotContain("LoadingText", screen);
+
+            Do("back");
+            SignIn();
+            Do("tap movieButton");
+            // Two scrolls at once: the second comes while the first one's page is loading.
+            var screens = new string[2];
+            Parallel.Invoke(() => screens[0] = phone.Do("scroll watchedListbox"), () => screens[1] = phone.Do("scroll watchedListbox"));
+            Assert.DoesNotContain("toast", screens[0] + screens[1]);
+            Assert.Contains("watchedListbox: 15 items", Do("show"));
+            Assert.Single(Regex.Matches(Do("select watchedListbox 0", "back", "scroll watchedListbox"), "toast:"));
+        }
+
+        [Fact]
         public void MarkingAFilmWatchedShowsTheMarkAndBackSkipsTheForm()
         {
             SignIn();
             Do("tap topButton", "select toplistBox1 22");
             Assert.Contains("statusTextBlock: 看过", Do("tap watchedButton"));
-            string screen = Do("tap star4", "type tagsTextBox 悬疑 经典", "type contentTextBox 反转精彩", "tap okButton");
+            string screen = Do("tap star4", "type tagsTextBox 悬疑 经典", "type contentTextBox 反转&精彩", "tap okButton");
             Assert.Contains("== MovieDetail /WinDou/MovieDetail.xaml?movieID=1296141&collectionID=7045&add=1", screen);
             Assert.Contains("ifMark: 我看过这部电影", screen);
             Assert.Contains("rating: ★★★★☆", screen);
             Assert.Contains("tags:  悬疑 经典", screen);
-            Assert.Contains("summary1: 反转精彩", screen);
+            Assert.Contains("summary1: 反转&精彩", screen);
+            screen = Do("tap change");
+            Assert.Contains("contentTextBox: [反转&精彩]", screen);
+            Assert.Contains("== MovieDetail", Do("back"));
             Assert.Contains("== top250", Do("back"));
         }
 
