@@ -47,7 +47,7 @@ namespace Server
         /// <summary>
         /// The chart: a table per new film under div.indent, then two ranked lists (#listCont2,
         /// #listCont1), each a heading li and ten li whose second div holds a line break and the
-        /// link, as the real page's markup has.
+        /// link, as hand-written markup often has.
         /// </summary>
         string Chart()
         {
