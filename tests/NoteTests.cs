@@ -1,3 +1,4 @@
+using System.IO.IsolatedStorage;
 using Xunit;
 
 namespace WinDou.Tests
@@ -19,7 +20,20 @@ namespace WinDou.Tests
             screen = Do("scroll diaryListbox");
             Assert.Contains("diaryListbox: 14 items", screen);
             Assert.Contains("13: title=第一篇日记", screen);
-            Assert.Contains("toast: 没有更多日记了", Do("scroll diaryListbox", "scroll diaryListbox"));
+            Assert.Contains("toast: 没有更多日记了", Do("scroll diaryListbox"));
+        }
+
+        [Fact]
+        public void FailedNoteRepliesHideTheProgress()
+        {
+            SignIn();
+            IsolatedStorageSettings.ApplicationSettings["id"] = "99999";
+            string screen = Do("tap myDoubanButton", "tap myNoteButton");
+            Assert.Contains("== diaryPage", screen);
+            Assert.DoesNotContain("(busy)", screen);
+            screen = Do("open /WinDou/diaryDetail.xaml?noteID=99999");
+            Assert.DoesNotContain("(progress shown)", screen);
+            Assert.Contains("toast: 删除失败", Do("tap button2"));
         }
 
         [Fact]
@@ -38,6 +52,7 @@ namespace WinDou.Tests
             Assert.Contains("title: 资料馆观影记", screen);
             Assert.DoesNotContain("textBlock1", screen);
             Assert.DoesNotContain("textBlock2", screen);
+            Assert.Contains("title: 资料馆观影记", Do("back", "select diaryListbox 2"));
         }
 
         [Fact]
@@ -47,7 +62,11 @@ namespace WinDou.Tests
             string screen = Do("select diaryListbox 3", "tap button2");
             Assert.Contains("== diaryPage /WinDou/diaryPage.xaml", screen);
             Assert.Contains("toast: 删除成功", screen);
-            Assert.Contains("toast: 删除成功", Do("hold diaryListbox 0 删除"));
+            screen = Do("hold diaryListbox 0 删除");
+            Assert.Contains("toast: 删除成功", screen);
+            Assert.DoesNotContain("note/6001", screen);
+            // note 6004, deleted from its detail, is still listed: deleting it again fails
+            Assert.Contains("toast: 删除失败", Do("hold diaryListbox 2 删除"));
 
             screen = Do("back", "tap myNoteButton", "scroll diaryListbox");
             Assert.Contains("diaryListbox: 12 items", screen);
@@ -65,6 +84,7 @@ namespace WinDou.Tests
             Assert.Contains("toast: 发布成功", screen);
             Assert.Contains("0: title=新片 <&> 观后;", screen);
             Assert.Contains("summary=很好看; id=http://api.douban.com/note/6017", screen);
+            Assert.DoesNotContain("发布成功", Do("select diaryListbox 0", "back"));
             Assert.Contains("== myDouban", Do("back"));
         }
     }

@@ -46,10 +46,15 @@ namespace WinDou.WinDou
             RestRequest restRequest = new RestRequest("/note/" + noteID, Method.GET);
             restRequest.AddHeader("Authorization", oauth.getHeader());
 
-            // The callback builds the page from the response body; an empty or non-XML body makes
-            // XDocument.Parse throw and the progress indicator stays shown.
+            // The callback builds the page from the response body; a failed request or an error
+            // reply only hides the progress indicator.
             restClient.ExecuteAsync(restRequest, (response) =>
             {
+                if (response.StatusCode != HttpStatusCode.OK)
+                {
+                    gProgress.HideProgress();
+                    return;
+                }
                 string XMLfile = response.Content;
                 noteXML(XMLfile);
             }
@@ -126,7 +131,7 @@ namespace WinDou.WinDou
                 var content = response.Content;
                 ToastPrompt toast = new ToastPrompt()
                 {
-                    Message = "删除成功",
+                    Message = response.StatusCode == HttpStatusCode.OK ? "删除成功" : "删除失败",
                     Height = 70,
                     Opacity = 0.93,
                     Background = new SolidColorBrush(Colors.Gray),
@@ -137,7 +142,7 @@ namespace WinDou.WinDou
               );
 
             // GoBack runs right after the request is queued, without waiting for the reply, so the
-            // toast appears after leaving the page whatever the response.
+            // toast telling success or failure appears after leaving the page.
             this.NavigationService.GoBack();
         }
 

@@ -27,6 +27,8 @@ namespace WinDou.WinDou
       private int startIndex = 1;
       public ObservableCollection<diaryModel> mydiary { get; set; }
       private int totalDiary = 0;
+      // True from a bottom hit's page request until its reply is handled; bottom hits wait.
+      private bool loadingDiary = false;
       /*
        * 构造方法 首先设置数据
        **/
@@ -84,10 +86,10 @@ namespace WinDou.WinDou
             showToast.Show();
          }
 
-         if (NavigationContext.QueryString.ContainsKey("add"))
+         if (e.NavigationMode == NavigationMode.New && NavigationContext.QueryString.ContainsKey("add"))
          {
             // The "add" key means this page was reached after posting a new note. Two back entries
-            // are removed so that Back does not return through the compose pages.
+            // are removed on arrival so that Back does not return through the compose pages.
             NavigationService.RemoveBackEntry();
             NavigationService.RemoveBackEntry();
             
@@ -126,8 +128,17 @@ namespace WinDou.WinDou
 
          client.ExecuteAsync(resq, response =>
          {
+            if (response.StatusCode != HttpStatusCode.OK)
+            {
+               LoadingText.Visibility = Visibility.Collapsed;
+               progressBar1.Visibility = Visibility.Collapsed;
+               progressBar2.Visibility = Visibility.Collapsed;
+               loadingDiary = false;
+               return;
+            }
             string str = response.Content;
             diaryXML(str);
+            loadingDiary = false;
          });
 
       }
@@ -205,6 +216,7 @@ namespace WinDou.WinDou
          List<ScrollBar> scrollbars = GetVisualChildCollection<ScrollBar>(diaryListbox);
          foreach (var scrollbar in scrollbars)
          {
+            scrollbar.ValueChanged -= new RoutedPropertyChangedEventHandler<double>(verticalScrollBar_ValueChanged);
             scrollbar.ValueChanged += new RoutedPropertyChangedEventHandler<double>(verticalScrollBar_ValueChanged);
          }
 
@@ -222,11 +234,11 @@ namespace WinDou.WinDou
             // One unit of slack lets the next page load when the list is scrolled to the bottom,
             // even if the value stops just short of the maximum.
             var max = (double)maxValue - 1;
-            if (current >= max)
+            if (current >= max && !loadingDiary)
             {
-               // startIndex is 1-based and advances by the page size. Once it reaches the total
-               // reported by the feed, no further request is made.
-               if (startIndex >= totalDiary)
+               // startIndex is 1-based and advances by the page size. Once the next page would
+               // start past the total reported by the feed, no further request is made.
+               if (startIndex + 12 > totalDiary)
                {
                   ToastPrompt showToast = new ToastPrompt();
                   showToast.Message = "没有更多日记了...";
@@ -243,6 +255,7 @@ namespace WinDou.WinDou
                {
                   // The step of 12 must equal maxResults, or pages will overlap or skip notes.
                   startIndex += 12;
+                  loadingDiary = true;
                   getDiary();
                   progressBar2.Visibility = System.Windows.Visibility.Visible;
                }
@@ -300,6 +313,7 @@ namespace WinDou.WinDou
          }
 
          NavigationService.Navigate(new Uri("/WinDou/diaryDetail.xaml?noteID=" + noteID, UriKind.Relative));
+         diaryListbox.SelectedIndex = -1;
       }
 
       private void button1_Click(object sender, RoutedEventArgs e)
@@ -344,16 +358,20 @@ namespace WinDou.WinDou
          client.ExecuteAsync(resq, response =>
          {
             string str = response.Content;
+            if (response.StatusCode == HttpStatusCode.OK)
+            {
+               mydiary.Remove(dm);
+            }
+
+            ToastPrompt showToast = new ToastPrompt();
+            showToast.Message = response.StatusCode == HttpStatusCode.OK ? "删除成功" : "删除失败";
+            showToast.Height = 70;
+            showToast.Opacity = 0.93;
+
+            showToast.Background = new SolidColorBrush(Colors.Gray);
+            showToast.FontSize = 20;
+            showToast.Show();
          });
-
-         ToastPrompt showToast = new ToastPrompt();
-         showToast.Message = "删除成功";
-         showToast.Height = 70;
-         showToast.Opacity = 0.93;
-
-         showToast.Background = new SolidColorBrush(Colors.Gray);
-         showToast.FontSize = 20;
-         showToast.Show();
       }
 
 
