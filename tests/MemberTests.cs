@@ -1,4 +1,6 @@
+using System.IO.IsolatedStorage;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace WinDou.Tests
@@ -19,10 +21,17 @@ namespace WinDou.Tests
             screen = Do("scroll watchListbox");
             Assert.Contains("watchListbox: 14 items", screen);
             Assert.Contains("13: Icon=http://img3.douban.com/icon/u1000125-1.jpg; ID=http://api.douban.com/people/1000125; Title=影迷25", screen);
-            // the next bottom hit asks once more past the end (an empty page); the one after says so
-            Do("scroll watchListbox");
+            // the next bottom hit says there are no more
             Assert.Contains("toast: 没有更多关注的人了", Do("scroll watchListbox"));
             Assert.Contains("uidTextBlock: fan25", Do("select watchListbox 13"));
+        }
+
+        [Fact]
+        public void MemberOfNoSuchIdHidesTheProgress()
+        {
+            string screen = Do("open /WinDou/UserDetail.xaml?userid=99999", "select userDetail 1");
+            Assert.DoesNotContain("(progress shown)", screen);
+            Assert.DoesNotContain("(busy)", screen);
         }
 
         [Fact]
@@ -30,9 +39,13 @@ namespace WinDou.Tests
         {
             SignIn();
             Do("tap button1", "tap dalrorixButton");
-            Assert.Contains("== doumailSend /WinDou/doumailSend.xaml?uri=http://api.douban.com/people/51440071&name=达罗", Do("tap button1"));
-            Do("back");
-            string screen = Do("tap watchedButton");
+            string screen = Do("tap button1");
+            Assert.Contains("== doumailSend /WinDou/doumailSend.xaml?uri=http://api.douban.com/people/51440071&name=", screen);
+            Assert.Contains("person: 达罗", screen);
+            // coming back neither loads the contacts again nor hooks the scroll handler twice
+            Assert.Contains("watchListbox: 12 items", Do("back", "select userDetail 1"));
+            Assert.Single(Regex.Matches(Do("scroll watchListbox", "scroll watchListbox"), "toast: "));
+            screen = Do("select userDetail 0", "tap watchedButton");
             Assert.Contains("== MoviePage /WinDou/MoviePage.xaml?userID=51440071&pivotID=0&othersmovie=1", screen);
             Assert.Contains("watchedListbox: 12 items", screen);
             Assert.Contains("collectionID=http://api.douban.com/collection/7024;", screen);
@@ -52,6 +65,19 @@ namespace WinDou.Tests
             Assert.Contains("0: Icon=http://img3.douban.com/icon/u51440071-1.jpg; ID=http://api.douban.com/people/51440071; Title=达罗", screen);
             Assert.Contains("watchListbox: 15 items", Do("scroll watchListbox"));
             Assert.Contains("name11: 嘉沃", Do("select watchListbox 1"));
+            Assert.Contains("name11: 嘉沃", Do("back", "select watchListbox 1"));
+        }
+
+        [Fact]
+        public void MyContactsAreAskedForSigned()
+        {
+            SignIn();
+            // @me is the signed-in member only with the access token (else 401)
+            IsolatedStorageSettings.ApplicationSettings["id"] = "@me";
+            Assert.Contains("watchListbox: 12 items", Do("tap myDoubanButton", "select Pivot 1"));
+            IsolatedStorageSettings.ApplicationSettings["id"] = "99999";
+            string screen = Do("back", "tap myDoubanButton", "select Pivot 1");
+            Assert.DoesNotContain("(busy)", screen);
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -50,10 +51,14 @@ namespace WinDou.WinDou
         /// </summary>
         int watchListStartindex = 1;
         /// <summary>
-        /// Total followed count taken from opensearch totalResults; paging stops once the start
-        /// index reaches it.
+        /// Total followed count taken from opensearch totalResults; paging stops once the next
+        /// start index would pass it.
         /// </summary>
         int watchNum = 0;
+        /// <summary>
+        /// True from a bottom hit's page request until its reply is handled; bottom hits wait.
+        /// </summary>
+        bool loadingWatch = false;
 
         public UserDetail()
         {
@@ -70,7 +75,11 @@ namespace WinDou.WinDou
         protected override void OnNavigatedTo(System.Windows.Navigation.NavigationEventArgs e)
         {
             // The profile and the first page of contacts are requested in parallel; either
-            // response may arrive first.
+            // response may arrive first. Coming back keeps what was loaded.
+            if (watchListbox.Items.Count != 0)
+            {
+                return;
+            }
             gProgress.ShowProgress();
             userid = this.NavigationContext.QueryString["userid"];
             getuserXML();
@@ -89,6 +98,11 @@ namespace WinDou.WinDou
 
             client.ExecuteAsync(request, response =>
             {
+                if (response.StatusCode != HttpStatusCode.OK)
+                {
+                    gProgress.HideProgress();
+                    return;
+                }
                 string info = response.Content;
 
                 userXML(info);
@@ -153,10 +167,20 @@ namespace WinDou.WinDou
             request.AddParameter("max-results", watchListMaxresults);
             client.ExecuteAsync(request, response =>
             {
+                if (response.StatusCode != HttpStatusCode.OK)
+                {
+                    gProgress.HideProgress();
+                    LoadingText.Visibility = Visibility.Collapsed;
+                    progressBar1.Visibility = Visibility.Collapsed;
+                    progressBar2.Visibility = Visibility.Collapsed;
+                    loadingWatch = false;
+                    return;
+                }
                 string watchlistinfo = response.Content;
                 // Each response is appended to the shared collection rather than replacing it,
                 // which is what makes scrolling accumulate pages.
                 watchListXML(watchlistinfo, watch);
+                loadingWatch = false;
             });
         }
 
@@ -234,6 +258,7 @@ namespace WinDou.WinDou
                 // Opens another instance of this same page, so walking through followed people
                 // stacks pages on the back stack.
                 NavigationService.Navigate(new Uri("/WinDou/UserDetail.xaml?userid=" + watchid, UriKind.Relative));
+                watchListbox.SelectedIndex = -1;
             }
         }
 
@@ -245,6 +270,7 @@ namespace WinDou.WinDou
             List<ScrollBar> verticalScrollbarList = GetVisualChildCollection<ScrollBar>(watchListbox);
             foreach (ScrollBar verticalScrollbar in verticalScrollbarList)
             {
+                verticalScrollbar.ValueChanged -= new RoutedPropertyChangedEventHandler<double>(verticalScrollBar_ValueChanged);
                 verticalScrollbar.ValueChanged += new RoutedPropertyChangedEventHandler<double>(verticalScrollBar_ValueChanged);
             }
         }
@@ -287,12 +313,12 @@ namespace WinDou.WinDou
                 // page loads slightly before the true end.
                 double scrollBarMaxValue = (double)max - 1;
 
-                if (scrollBarValue >= scrollBarMaxValue)
+                if (scrollBarValue >= scrollBarMaxValue && !loadingWatch)
                 {
 
                     // For example, with 30 followed, the indexes 1, 13 and 25 are fetched; the
-                    // next bottom hit raises it to 37, and after that only the toast shows.
-                    if ((watchListStartindex >= watchNum))
+                    // next bottom hit shows the toast.
+                    if ((watchListStartindex + 12 > watchNum))
                     {
                         ToastPrompt toast = new ToastPrompt();
                         toast.Message = "没有更多关注的人了";
@@ -305,9 +331,8 @@ namespace WinDou.WinDou
                     }
                     else
                     {
-                        // Nothing blocks repeated bottom hits while a request is pending, so one
-                        // scroll gesture can advance by 12 more than once and skip a page.
                         watchListStartindex = watchListStartindex + 12;
+                        loadingWatch = true;
                         getWatchListXML();
                         
                         progressBar2.Visibility = Visibility.Visible;
@@ -333,9 +358,8 @@ namespace WinDou.WinDou
             }
             else
             {
-                // The uri, name and icon values are placed in the query string unescaped; a name
-                // containing & or = would split the parameters.
-                NavigationService.Navigate(new Uri("/WinDou/doumailSend.xaml?uri=" + uri + "&name=" + name11.Text + "&icon=" + icon111, UriKind.Relative));
+                // The uri and icon are the site's own addresses; the name may hold & = # and is escaped.
+                NavigationService.Navigate(new Uri("/WinDou/doumailSend.xaml?uri=" + uri + "&name=" + Uri.EscapeDataString(name11.Text) + "&icon=" + icon111, UriKind.Relative));
             }
         }
 

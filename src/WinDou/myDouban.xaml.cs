@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Net.NetworkInformation;
 using System.Windows;
 using System.Windows.Controls;
@@ -40,6 +41,10 @@ namespace WinDou.WinDou
         /// been parsed.
         /// </summary>
         private int watchNum = 0;//关注数量    
+        /// <summary>
+        /// True from a bottom hit's page request until its reply is handled; bottom hits wait.
+        /// </summary>
+        private bool loadingWatch = false;
         IsolatedStorageSettings settings = IsolatedStorageSettings.ApplicationSettings;
 
         public myDouban()
@@ -97,11 +102,11 @@ namespace WinDou.WinDou
             {
                 double f = (double)value;
                 double m = (double)maximum - 1;
-                if (f >= m)
+                if (f >= m && !loadingWatch)
                 {
-                    // With 30 followed people, pages start at 1, 13 and 25; after the third page
-                    // the index becomes 37, and at 37 >= 30 no more requests are made.
-                    if (watchListStartindex >= watchNum)
+                    // With 30 followed people, pages start at 1, 13 and 25; at the next bottom hit
+                    // 25 + 12 > 30, so no more requests are made.
+                    if (watchListStartindex + 12 > watchNum)
                     {
                         ToastPrompt toast = new ToastPrompt
                         {
@@ -116,10 +121,8 @@ namespace WinDou.WinDou
                     }
                     else
                     {
-                        // The index is advanced before the request, and nothing stops a second
-                        // request while one is pending, so fast scrolling can request several
-                        // pages.
                         watchListStartindex += 12;
+                        loadingWatch = true;
                         getWatchListXML();
                         progressBar2.Visibility = Visibility.Visible;
                     }
@@ -164,15 +167,25 @@ namespace WinDou.WinDou
             string uid = settings["id"] as string;
             string resoure = "/people/" + uid + "/contacts";
 
-            var OAuth = new OAuthHeader("http://api.douban.com/" + uid + string.Format("?start-index={0}&max-results=" + watchListStartindex, watchListMaxresults), "GET");
+            var OAuth = new OAuthHeader("http://api.douban.com" + resoure + string.Format("?start-index={0}&max-results={1}", watchListStartindex, watchListMaxresults), "GET");
             var client = new RestClient { BaseUrl = new Uri("http://api.douban.com") };
             var request = new RestRequest(resoure, Method.GET);
             request.AddParameter("start-index", watchListStartindex);
             request.AddParameter("max-results", watchListMaxresults);
+            request.AddHeader("Authorization", OAuth.getHeader());
             client.ExecuteAsync(request, response =>
             {
+                if (response.StatusCode != HttpStatusCode.OK)
+                {
+                    LoadingText.Visibility = Visibility.Collapsed;
+                    progressBar1.Visibility = Visibility.Collapsed;
+                    progressBar2.Visibility = Visibility.Collapsed;
+                    loadingWatch = false;
+                    return;
+                }
                 string watchListresource = response.Content;
                 watchListXML(watchListresource, watch);
+                loadingWatch = false;
 
             });
         }
@@ -251,6 +264,7 @@ namespace WinDou.WinDou
                     }
                 }
                 this.NavigationService.Navigate(new Uri("/WinDou/UserDetail.xaml?userid=" + watchIDvalue, UriKind.Relative));
+                watchListbox.SelectedIndex = -1;
             }
         } 
         #endregion
@@ -293,6 +307,7 @@ namespace WinDou.WinDou
             List<System.Windows.Controls.Primitives.ScrollBar> scrollBars = GetVisualChildCollection<System.Windows.Controls.Primitives.ScrollBar>(watchListbox);
             foreach (System.Windows.Controls.Primitives.ScrollBar scrollBar in scrollBars)
             {
+                scrollBar.ValueChanged -= new RoutedPropertyChangedEventHandler<double>(verticalScrollBar_ValueChanged);
                 scrollBar.ValueChanged += new RoutedPropertyChangedEventHandler<double>(verticalScrollBar_ValueChanged);
             }
         }
