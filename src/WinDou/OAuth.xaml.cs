@@ -106,6 +106,8 @@ namespace WinDou.WinDou
             // 写入文件
             byte[] buffer = new byte[e.Result.Length];
             e.Result.Read(buffer, 0, buffer.Length);
+            e.Result.Dispose();
+            isFo.Dispose();
             using (IsolatedStorageFile isf = IsolatedStorageFile.GetUserStoreForApplication() )
             {  
                 using (Stream stream1 = isf.OpenFile("Images/userIcon.png", FileMode.Create))
@@ -160,6 +162,11 @@ namespace WinDou.WinDou
             client.ExecuteAsync(request, response =>     
             {         
                 // Step 2: 获取Verifier       
+                if (response.StatusCode != HttpStatusCode.OK)
+                {
+                    showFailToast();
+                    return;
+                }
                 responseBody = response.Content;
                 Dictionary<string, string> responseValues = parseResponse(responseBody);
                 requestToken = responseValues["oauth_token"];
@@ -202,6 +209,12 @@ namespace WinDou.WinDou
             request2.AddHeader("Authorization", _OAuthHeader.getHeader());            
             client.ExecuteAsync(request2, response1 =>
             {           
+              if (response1.StatusCode != HttpStatusCode.OK)
+              {
+                  gProgress.HideProgress();
+                  showFailToast();
+                  return;
+              }
               string result = response1.Content;
               XDocument doc = XDocument.Parse(result);     
               XNamespace ns1 = "http://www.douban.com/xmlns/";
@@ -224,8 +237,8 @@ namespace WinDou.WinDou
                               id += str1.Substring(i, 1);
                           }
                       }               
-                      string location = g.Element(ns1+"location").Value;  
-                      String locationID =  g.Element(ns1 + "location").Attribute("id").Value;
+                      string location = (string)g.Element(ns1+"location") ?? "";  
+                      String locationID =  (string)g.Element(ns1 + "location")?.Attribute("id") ?? "";
                       string uid = g.Element(ns1 + "uid").Value;
                       string content = g.Element(atomns + "content").Value;                    
                       IEnumerable<XElement> items2 = from h in g.Descendants(atomns + "link")
@@ -247,6 +260,9 @@ namespace WinDou.WinDou
                         settings.Add("location", location);
                         settings.Add("locationID", locationID);
               }
+              // 资料保存后才提示返回首页
+              gProgress.HideProgress();
+              goMainPage();
             });
             
            
@@ -289,6 +305,8 @@ namespace WinDou.WinDou
                 }
                 catch
                 {
+                    gProgress.HideProgress();
+                    showFailToast();
                     return;
                 }
 
@@ -298,14 +316,18 @@ namespace WinDou.WinDou
                 settings.Add("accessTokenSecret", accessTokenSecret);
 
                 FirstGet(settings);
-                gProgress.HideProgress();
-                goMainPage();
                      
             });
         
         }
 
         MessagePrompt messagePrompt;
+
+        // 授权失败时提示用户重试
+        private void showFailToast()
+        {
+            new ToastPrompt { Message = "授权失败，请重试", Height = 70, Opacity = 0.93, Background = new SolidColorBrush(Colors.Gray), FontSize = 20 }.Show();
+        }
 
         private void customButton_Click(object sender, RoutedEventArgs e)
         {

@@ -42,9 +42,10 @@ namespace WinDou.userControl {
         /// 关掉Popup从而隐藏进度条
         /// </summary>
         public void HideProgress() {
-            // Calling this before ShowProgress throws, since the popup is created only in
-            // ShowProgress.
-            this.PopupControl.IsOpen = false;
+            // Before the first ShowProgress there is no popup to close.
+            if(this.PopupControl != null) {
+                this.PopupControl.IsOpen = false;
+            }
         }
     }
 }
