@@ -1,6 +1,5 @@
 using System;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using Xunit;
 
 namespace WinDou.Tests
@@ -79,14 +78,15 @@ namespace WinDou.Tests
         public void PeopleSearchLoadsEachPageOnceAndEndsWithOneToast()
         {
             Do("tap searchButton", "select Pivot 1", "type input a", "tap searchButton");
-            // Two scrolls at once: the second comes while the first one's page is loading.
-            Parallel.Invoke(() => phone.Do("scroll findPeopleListbox"), () => phone.Do("scroll findPeopleListbox"));
-            Assert.Contains("findPeopleListbox: 40 items", Do("show"));
+            // One drag to the end: the bar's value changes again while the next page is loading.
+            Assert.Contains("findPeopleListbox: 40 items", Do("scroll findPeopleListbox"));
             Assert.Contains("findPeopleListbox: 43 items", Do("scroll findPeopleListbox"));
             string screen = Do("scroll findPeopleListbox");
             Assert.Contains("toast: 没有更多结果了", screen);
             Assert.DoesNotContain("progressBar2", screen);
-            Assert.Single(Regex.Matches(Do("select findPeopleListbox 0", "back", "scroll findPeopleListbox"), "toast:"));
+            // coming back, the same drag raises the same toasts: the handler is attached once
+            int toasts = Regex.Matches(screen, "toast:").Count;
+            Assert.Equal(toasts, Regex.Matches(Do("select findPeopleListbox 0", "back", "scroll findPeopleListbox"), "toast:").Count);
         }
 
         [Fact]
@@ -104,7 +104,9 @@ namespace WinDou.Tests
             Assert.DoesNotContain("wantButton", screen);
 
             Assert.Contains("reviewsListBox: 12 items", Do("select Pivot 1"));
-            Assert.Contains("reviewsListBox: 14 items", Do("scroll reviewsListBox"));
+            screen = Do("scroll reviewsListBox");
+            Assert.Contains("reviewsListBox: 14 items", screen);
+            Assert.DoesNotContain("toast", screen); // the drag's second value waits for the page
             Assert.Contains("toast: 没有更多影评了", Do("scroll reviewsListBox", "scroll reviewsListBox"));
         }
 

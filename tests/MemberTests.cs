@@ -20,6 +20,7 @@ namespace WinDou.Tests
             screen = Do("scroll watchListbox");
             Assert.Contains("watchListbox: 14 items", screen);
             Assert.Contains("13: Icon=http://img3.douban.com/icon/u1000125-1.jpg; ID=http://api.douban.com/people/1000125; Title=影迷25", screen);
+            Assert.DoesNotContain("toast", screen); // the drag's second value waits for the page
             // the next bottom hit says there are no more
             Assert.Contains("toast: 没有更多关注的人了", Do("scroll watchListbox"));
             Assert.Contains("uidTextBlock: fan25", Do("select watchListbox 13"));

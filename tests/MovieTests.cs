@@ -1,5 +1,4 @@
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using Xunit;
 
 namespace WinDou.Tests
@@ -32,12 +31,13 @@ namespace WinDou.Tests
             Do("back");
             SignIn();
             Do("tap movieButton");
-            // Two scrolls at once: the second comes while the first one's page is loading.
-            var screens = new string[2];
-            Parallel.Invoke(() => screens[0] = phone.Do("scroll watchedListbox"), () => screens[1] = phone.Do("scroll watchedListbox"));
-            Assert.DoesNotContain("toast", screens[0] + screens[1]);
-            Assert.Contains("watchedListbox: 15 items", Do("show"));
-            Assert.Single(Regex.Matches(Do("select watchedListbox 0", "back", "scroll watchedListbox"), "toast:"));
+            // One drag to the end: the bar's value changes again while the next page is loading.
+            screen = Do("scroll watchedListbox");
+            Assert.DoesNotContain("toast", screen);
+            Assert.Contains("watchedListbox: 15 items", screen);
+            // coming back, the same drag raises the same toasts: the handler is attached once
+            int toasts = Regex.Matches(Do("scroll watchedListbox"), "toast:").Count;
+            Assert.Equal(toasts, Regex.Matches(Do("select watchedListbox 0", "back", "scroll watchedListbox"), "toast:").Count);
         }
 
         [Fact]

@@ -20,6 +20,7 @@ namespace WinDou.Tests
             screen = Do("scroll diaryListbox");
             Assert.Contains("diaryListbox: 14 items", screen);
             Assert.Contains("13: title=第一篇日记", screen);
+            Assert.DoesNotContain("toast", screen); // the drag's second value waits for the page
             Assert.Contains("toast: 没有更多日记了", Do("scroll diaryListbox"));
         }
 

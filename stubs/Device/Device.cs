@@ -112,12 +112,14 @@ namespace Device
                     Find<Selector>(name).SelectedIndex = int.Parse(words[2]);
                     break;
                 case "scroll":
-                    // The user drags the list from its top to its end.
+                    // The user drags the list from its top to its end; near the end the bar's value
+                    // changes more than once, as a finger's drag moves it.
                     var list = Find<ListBox>(name);
                     foreach (var bar in VisualChildren(list).OfType<ScrollBar>())
                     {
                         bar.SetValue(RangeBase.ValueProperty, 0.0);
                         bar.Maximum = Math.Max(1, list.Items.Count);
+                        bar.Value = bar.Maximum - 0.5;
                         bar.Value = bar.Maximum;
                     }
                     break;
