@@ -75,7 +75,7 @@ namespace WinDou.Tests
         }
 
         [Fact]
-        public void PeopleSearchLoadsEachPageOnceAndEndsWithOneToast()
+        public void PeopleSearchLoadsEachPageOnceAndSaysWhereItEnds()
         {
             Do("tap searchButton", "select Pivot 1", "type input a", "tap searchButton");
             // One drag to the end: the bar's value changes again while the next page is loading.
