@@ -212,11 +212,11 @@ namespace WinDou.WinDou
                     return;
                 }
                 string restRequest = response.Content;                
-                MoiveXML(restRequest);
+                MovieXML(restRequest);
 
             });
         }
-        private void MoiveXML(string XMLfile)
+        private void MovieXML(string XMLfile)
         {
             XDocument xdoc = XDocument.Parse(XMLfile);
             XNamespace aw = "http://www.w3.org/2005/Atom";

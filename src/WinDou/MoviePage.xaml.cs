@@ -568,12 +568,12 @@ namespace WinDou.WinDou
                 }
                 string Http = response.Content;
 
-                watchingMoiveXML(Http);
+                watchingMovieXML(Http);
                 loadingWatching = false;
             });
         }
 
-        private void watchingMoiveXML(string XMLfile)
+        private void watchingMovieXML(string XMLfile)
         {
             XDocument xdoc = XDocument.Parse(XMLfile);
             XNamespace nsAtom = "http://www.w3.org/2005/Atom";
@@ -754,12 +754,12 @@ namespace WinDou.WinDou
             double MaxValue=0.0;
             if (value != null && maximum != null)
             {
-                double doulValue;
-	            doulValue=(double)value;
+                double doubleValue;
+	            doubleValue=(double)value;
 	            // Subtracting 1 lets a position just short of the end count as the end. Nothing
 	            // happens while the previous page is still loading.
 	            MaxValue=(double)maximum-1;
-                if (doulValue >= MaxValue && !loadingWatched)
+                if (doubleValue >= MaxValue && !loadingWatched)
 	            {
 		            // The start index is 1-based and grows by 12 per page. With a total of 30,
 		            // requests start at 1, 13 and 25. The next start, 37, passes the total, so the
@@ -808,10 +808,10 @@ namespace WinDou.WinDou
             double MaxValue = 0.0;
             if (value != null && maximum != null)
             {
-                double doulValue;
-                doulValue = (double)value;
+                double doubleValue;
+                doubleValue = (double)value;
                 MaxValue = (double)maximum-1;
-                if (doulValue >= MaxValue && !loadingWish)
+                if (doubleValue >= MaxValue && !loadingWish)
                 {
                     if (wishMovieStartindex + 12 > totalWish)//超過電影數
                     {
@@ -854,10 +854,10 @@ namespace WinDou.WinDou
             double MaxValue = 0.0;
             if (value != null && maximum != null)
             {
-                double doulValue;
-                doulValue = (double)value;
+                double doubleValue;
+                doubleValue = (double)value;
                 MaxValue = (double)maximum - 1;
-                if (doulValue >= MaxValue && !loadingWatching)
+                if (doubleValue >= MaxValue && !loadingWatching)
                 {
                     if (watchingMovieStartindex + 12 > totalWatching)//超過電影數
                     {

@@ -135,7 +135,7 @@ namespace WinDou.WinDou
             }
 
             //judge
-            string protal = "";
+            string prefix = "";
             if (uri == "http://www.douban.com")
             {
                 button1.Visibility = Visibility.Collapsed;
@@ -146,9 +146,9 @@ namespace WinDou.WinDou
                 // check.
                 for (int i = 0; i < 27; i++)
                 {
-                    protal += uri[i];
+                    prefix += uri[i];
                 }
-                if (protal == "http://api.douban.com/site/")
+                if (prefix == "http://api.douban.com/site/")
                     button1.Visibility = Visibility.Collapsed;
             }
             gProgress.HideProgress();

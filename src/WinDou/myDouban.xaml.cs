@@ -143,8 +143,8 @@ namespace WinDou.WinDou
             var mine = new BitmapImage();
             var imagebrush = new ImageBrush();
 
-            var imChcher = new SingleImageCacher();
-            mine = imChcher.tryGetImageUrl(settings["UserIcon"] as string, "icon");
+            var imageCacher = new SingleImageCacher();
+            mine = imageCacher.tryGetImageUrl(settings["UserIcon"] as string, "icon");
             image1.Source = mine;
 
             uidTextBlock.Text = settings["uid"] as string;
@@ -165,11 +165,11 @@ namespace WinDou.WinDou
         {
             //获取关注列表
             string uid = settings["id"] as string;
-            string resoure = "/people/" + uid + "/contacts";
+            string resource = "/people/" + uid + "/contacts";
 
-            var OAuth = new OAuthHeader("http://api.douban.com" + resoure + string.Format("?start-index={0}&max-results={1}", watchListStartindex, watchListMaxresults), "GET");
+            var OAuth = new OAuthHeader("http://api.douban.com" + resource + string.Format("?start-index={0}&max-results={1}", watchListStartindex, watchListMaxresults), "GET");
             var client = new RestClient { BaseUrl = new Uri("http://api.douban.com") };
-            var request = new RestRequest(resoure, Method.GET);
+            var request = new RestRequest(resource, Method.GET);
             request.AddParameter("start-index", watchListStartindex);
             request.AddParameter("max-results", watchListMaxresults);
             request.AddHeader("Authorization", OAuth.getHeader());

@@ -73,18 +73,18 @@ namespace WinDou.WinDou
             {
                 progressBar1.Visibility = Visibility.Visible;
                 LoadingText1.Visibility = Visibility.Visible;
-                WebClient webClenet = new WebClient();
+                WebClient webClient = new WebClient();
                 // The three completion handlers are attached after DownloadStringAsync has
                 // started. This works because WebClient raises DownloadStringCompleted on the UI
                 // thread's context, and that cannot run until this constructor returns. Any
                 // handler added later, from another callback, could miss the event.
-                webClenet.DownloadStringAsync(new Uri("http://movie.douban.com/chart", UriKind.Absolute));
-                webClenet.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClenet_DownloadStringCompleted);
+                webClient.DownloadStringAsync(new Uri("http://movie.douban.com/chart", UriKind.Absolute));
+                webClient.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompleted);
                 // Each handler parses the same downloaded string into its own HtmlDocument. They
                 // share nothing, so they can be reordered or removed independently. They run in
                 // the order they were added.
-                webClenet.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClenet_DownloadStringCompleted1);
-                webClenet.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClenet_DownloadStringCompleted2);
+                webClient.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompleted1);
+                webClient.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompleted2);
                 // The collection is created and bound in the same constructor run, before any
                 // completion handler can run. The first handler adds to newMovie1 directly, so it
                 // relies on this field being non-null by then.
@@ -106,7 +106,7 @@ namespace WinDou.WinDou
                 t.Show();
             }
         }
-        void webClenet_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
+        void webClient_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
             // Only this handler hides the loading indicators, on both error and success. The other
             // two handlers just return on error, so progress display depends on this one alone.
@@ -182,7 +182,7 @@ namespace WinDou.WinDou
         /// heading, and li[2]..li[11] are the ten entries mapped in order to hyperlinkButton1..10
         /// and goodlink1..10.
         /// </summary>
-        void webClenet_DownloadStringCompleted1(object sender, DownloadStringCompletedEventArgs e)
+        void webClient_DownloadStringCompleted1(object sender, DownloadStringCompletedEventArgs e)
         {
             if (e.Error != null)
             {
@@ -224,7 +224,7 @@ namespace WinDou.WinDou
         /// layout: li[1] is the heading into nABlock1, and li[2]..li[11] fill hyperlinkButton11..20
         /// and seallink1..10.
         /// </summary>
-        void webClenet_DownloadStringCompleted2(object sender, DownloadStringCompletedEventArgs e)
+        void webClient_DownloadStringCompleted2(object sender, DownloadStringCompletedEventArgs e)
         {
             if (e.Error != null)
             {

@@ -80,7 +80,7 @@ namespace WinDou.WinDou
 
                 // Each call fills one text area and returns the leftover text for the next, so
                 // text beyond four areas is dropped.
-                dividStringOnce(dividStringOnce(dividStringOnce(dividStringOnce(sum, summary), summary1), summary2), summary3);
+                divideStringOnce(divideStringOnce(divideStringOnce(divideStringOnce(sum, summary), summary1), summary2), summary3);
                 gProgress.HideProgress();
                 textBlock2.Visibility = System.Windows.Visibility.Visible;
 
@@ -91,7 +91,7 @@ namespace WinDou.WinDou
 
         }
 
-        private void webClenet_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
+        private void webClient_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
 
             string htmlString = e.Result;
@@ -113,9 +113,9 @@ namespace WinDou.WinDou
         /// below 900; otherwise at 897. Example: a newline at 850 gives tb 850 characters and
         /// returns everything after index 850.
         /// </summary>
-        public static string dividStringOnce(string str, TextBlock tb)
+        public static string divideStringOnce(string str, TextBlock tb)
         {
-            // dividstring to show
+            // divide the string to show
             if (str.Length > 900)
             {
                 int a = str.IndexOf('\n', 800);

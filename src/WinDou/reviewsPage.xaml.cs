@@ -61,10 +61,10 @@ namespace WinDou.WinDou
             web.DownloadStringAsync(new Uri("http://movie.douban.com/review/" + reviewID + "/"));
             // The handler is attached after the request starts; this relies on the completion
             // being raised later on the UI thread.
-            web.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClenet_DownloadStringCompleted);
+            web.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompleted);
         }
 
-        private void webClenet_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
+        private void webClient_DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
             if (e.Error != null)
             {
@@ -72,14 +72,14 @@ namespace WinDou.WinDou
                 return;
             }
             string reviewHTML = e.Result;
-            HtmlDocument htmlDocment = new HtmlDocument();
-            htmlDocment.LoadHtml(reviewHTML);
+            HtmlDocument htmlDocument = new HtmlDocument();
+            htmlDocument.LoadHtml(reviewHTML);
             // Review text is the first span inside the element with id link-report.
-            HtmlNode review = htmlDocment.GetElementbyId("link-report");
+            HtmlNode review = htmlDocument.GetElementbyId("link-report");
             reviewsTextBlock.Text = review.SelectSingleNode(".//span").InnerText;
             gProgress.HideProgress();
 
-            HtmlNode comments = htmlDocment.GetElementbyId("comments");
+            HtmlNode comments = htmlDocument.GetElementbyId("comments");
             HtmlNodeCollection commentsCollection = comments.SelectNodes(".//div[@class='comment-item']");
             // A page with no comment items yields null, so the list stays empty.
             if (commentsCollection == null)

@@ -22,8 +22,8 @@ namespace WinDou.WinDou
     {
         public ObservableCollection<movieModel> movieResult { get; set; }
         public ObservableCollection<watchModel> watch { get; set; }
-        private string searach = "";
-        private string searach2 = "";
+        private string peopleKeyword = "";
+        private string movieKeyword = "";
         /// <summary>
         /// The page size is sent as a string parameter. The paging steps of 20 in the scroll
         /// handlers assume this same value.
@@ -102,8 +102,8 @@ namespace WinDou.WinDou
             Boolean network = NetworkInterface.GetIsNetworkAvailable();
             if (network == true)
             {
-                searach = input.Text;
-                if (searach == "")
+                peopleKeyword = input.Text;
+                if (peopleKeyword == "")
                 {
                     ToastPrompt ToastPrompt = new ToastPrompt();
                     ToastPrompt.Message = "请输入搜索内容";
@@ -149,13 +149,13 @@ namespace WinDou.WinDou
         {
             String path = "/people";
             String url = "http://api.douban.com/people";
-            OAuthHeader header = new OAuthHeader(url + string.Format("?q={0}&start-index={1}&max-results={2}", searach, peoplestartIndex, maxResults), "GET");
+            OAuthHeader header = new OAuthHeader(url + string.Format("?q={0}&start-index={1}&max-results={2}", peopleKeyword, peoplestartIndex, maxResults), "GET");
             var client = new RestClient()
             {
                 BaseUrl = new Uri("http://api.douban.com")
             };
             var request = new RestRequest(path, Method.GET);
-            request.AddParameter("q", searach);
+            request.AddParameter("q", peopleKeyword);
             request.AddParameter("start-index", peoplestartIndex);
             request.AddParameter("max-results", maxResults);
             client.ExecuteAsync(request, response =>
@@ -302,8 +302,8 @@ namespace WinDou.WinDou
             Boolean network = NetworkInterface.GetIsNetworkAvailable();
             if (network == true)
             {
-                searach2 = searchMovieTextbox.Text;
-                if (searach2 == "")
+                movieKeyword = searchMovieTextbox.Text;
+                if (movieKeyword == "")
                 {
                     ToastPrompt ToastPrompt = new ToastPrompt();
                     ToastPrompt.Message = "请输入搜索内容";
@@ -370,7 +370,7 @@ namespace WinDou.WinDou
         {
             // The query text is placed into the URL as it stands, with the same field order as the
             // request parameters.
-            OAuthHeader header = new OAuthHeader("http://api.douban.com/movie/subjects" + string.Format("?q={0}&start-index={1}&max-results={2}", searach2, moviestartIndex, maxResults), "GET");
+            OAuthHeader header = new OAuthHeader("http://api.douban.com/movie/subjects" + string.Format("?q={0}&start-index={1}&max-results={2}", movieKeyword, moviestartIndex, maxResults), "GET");
             var client = new RestClient()
             {
                 BaseUrl = new Uri("http://api.douban.com")
@@ -380,7 +380,7 @@ namespace WinDou.WinDou
             // below. If these parameters are changed, the string passed to OAuthHeader must change
             // with them.
             request.AddHeader("Authorization", header.getHeader());
-            request.AddParameter("q", searach2);
+            request.AddParameter("q", movieKeyword);
             request.AddParameter("start-index", moviestartIndex);
             request.AddParameter("max-results", maxResults);
             client.ExecuteAsync(request, response =>
@@ -403,13 +403,13 @@ namespace WinDou.WinDou
         {
             String path = "/movie/subjects";
             String url = "http://api.douban.com" + path;
-            OAuthHeader header = new OAuthHeader(url + string.Format("?q={0}&start-index={1}&max-results={2}", searach2, moviestartIndex, maxResults), "GET");
+            OAuthHeader header = new OAuthHeader(url + string.Format("?q={0}&start-index={1}&max-results={2}", movieKeyword, moviestartIndex, maxResults), "GET");
             var client = new RestClient()
             {
                 BaseUrl = new Uri("http://api.douban.com")
             };
             var request = new RestRequest(path, Method.GET);
-            request.AddParameter("q", searach2);
+            request.AddParameter("q", movieKeyword);
             request.AddParameter("start-index", moviestartIndex);
             request.AddParameter("max-results", maxResults);
             client.ExecuteAsync(request, response =>

@@ -70,7 +70,7 @@ namespace WinDou.WinDou
         /// topMovie1 must already be bound before this runs, and myPivot_SelectionChanged does that
         /// when it starts the request.
         /// </summary>
-        private void webClenet_DownloadStringCompleted1(object sender, DownloadStringCompletedEventArgs e)
+        private void webClient_DownloadStringCompleted1(object sender, DownloadStringCompletedEventArgs e)
         {
             // Reading e.Result would rethrow the download's error if the request failed or was
             // cancelled, so then only the indicators are hidden and the tab stays empty.
@@ -136,7 +136,7 @@ namespace WinDou.WinDou
         /// <summary>
         /// Same as the first handler, for tab 2 and topMovie2.
         /// </summary>
-        private void webClenet_DownloadStringCompleted2(object sender, DownloadStringCompletedEventArgs e)
+        private void webClient_DownloadStringCompleted2(object sender, DownloadStringCompletedEventArgs e)
         {
             if (e.Error != null)
             {
@@ -177,7 +177,7 @@ namespace WinDou.WinDou
         /// <summary>
         /// Same as the first handler, for tab 3 and topMovie3.
         /// </summary>
-        private void webClenet_DownloadStringCompleted3(object sender, DownloadStringCompletedEventArgs e)
+        private void webClient_DownloadStringCompleted3(object sender, DownloadStringCompletedEventArgs e)
         {
             if (e.Error != null)
             {
@@ -218,7 +218,7 @@ namespace WinDou.WinDou
         /// <summary>
         /// Same as the first handler, for tab 4 and topMovie4.
         /// </summary>
-        private void webClenet_DownloadStringCompleted4(object sender, DownloadStringCompletedEventArgs e)
+        private void webClient_DownloadStringCompleted4(object sender, DownloadStringCompletedEventArgs e)
         {
             if (e.Error != null)
             {
@@ -259,7 +259,7 @@ namespace WinDou.WinDou
         /// <summary>
         /// Same as the first handler, for tab 5 and topMovie5.
         /// </summary>
-        private void webClenet_DownloadStringCompleted5(object sender, DownloadStringCompletedEventArgs e)
+        private void webClient_DownloadStringCompleted5(object sender, DownloadStringCompletedEventArgs e)
         {
             if (e.Error != null)
             {
@@ -300,7 +300,7 @@ namespace WinDou.WinDou
         /// <summary>
         /// Same as the first handler, for tab 6 and topMovie6.
         /// </summary>
-        private void webClenet_DownloadStringCompleted6(object sender, DownloadStringCompletedEventArgs e)
+        private void webClient_DownloadStringCompleted6(object sender, DownloadStringCompletedEventArgs e)
         {
             if (e.Error != null)
             {
@@ -341,7 +341,7 @@ namespace WinDou.WinDou
         /// <summary>
         /// Same as the first handler, for tab 7 and topMovie7.
         /// </summary>
-        private void webClenet_DownloadStringCompleted7(object sender, DownloadStringCompletedEventArgs e)
+        private void webClient_DownloadStringCompleted7(object sender, DownloadStringCompletedEventArgs e)
         {
             if (e.Error != null)
             {
@@ -382,7 +382,7 @@ namespace WinDou.WinDou
         /// <summary>
         /// Same as the first handler, for tab 8 and topMovie8.
         /// </summary>
-        private void webClenet_DownloadStringCompleted8(object sender, DownloadStringCompletedEventArgs e)
+        private void webClient_DownloadStringCompleted8(object sender, DownloadStringCompletedEventArgs e)
         {
             if (e.Error != null)
             {
@@ -423,7 +423,7 @@ namespace WinDou.WinDou
         /// <summary>
         /// Same as the first handler, for tab 9 and topMovie9.
         /// </summary>
-        private void webClenet_DownloadStringCompleted9(object sender, DownloadStringCompletedEventArgs e)
+        private void webClient_DownloadStringCompleted9(object sender, DownloadStringCompletedEventArgs e)
         {
             if (e.Error != null)
             {
@@ -464,7 +464,7 @@ namespace WinDou.WinDou
         /// <summary>
         /// Same as the first handler, for tab 10 and topMovie10.
         /// </summary>
-        private void webClenet_DownloadStringCompleted10(object sender, DownloadStringCompletedEventArgs e)
+        private void webClient_DownloadStringCompleted10(object sender, DownloadStringCompletedEventArgs e)
         {
             if (e.Error != null)
             {
@@ -531,7 +531,7 @@ namespace WinDou.WinDou
                         // because WebClient raises DownloadStringCompleted later through the UI
                         // dispatcher, never inside DownloadStringAsync itself. The same order is
                         // used for every tab.
-                        webClient1.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClenet_DownloadStringCompleted1);
+                        webClient1.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompleted1);
                         // A fresh collection is bound before the response arrives, so the list
                         // stays empty while the progress bar shows and then fills as each parsed
                         // film is added. The completed handler adds to whatever topMovie1 holds at
@@ -549,7 +549,7 @@ namespace WinDou.WinDou
                         WebClient webClient2 = new WebClient();
                         // start=25 gives places 26 to 50.
                         webClient2.DownloadStringAsync(new Uri("http://movie.douban.com/top250?start=25"));
-                        webClient2.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClenet_DownloadStringCompleted2);
+                        webClient2.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompleted2);
                         topMovie2 = new ObservableCollection<movieModel1>();
                         toplistBox2.ItemsSource = topMovie2;
                     }
@@ -563,7 +563,7 @@ namespace WinDou.WinDou
                         WebClient webClient3 = new WebClient();
                         // start=50 gives places 51 to 75.
                         webClient3.DownloadStringAsync(new Uri("http://movie.douban.com/top250?start=50"));
-                        webClient3.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClenet_DownloadStringCompleted3);
+                        webClient3.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompleted3);
                         topMovie3 = new ObservableCollection<movieModel1>();
                         toplistBox3.ItemsSource = topMovie3;
                     }
@@ -577,7 +577,7 @@ namespace WinDou.WinDou
                         WebClient webClient4 = new WebClient();
                         // start=75 gives places 76 to 100.
                         webClient4.DownloadStringAsync(new Uri("http://movie.douban.com/top250?start=75"));
-                        webClient4.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClenet_DownloadStringCompleted4);
+                        webClient4.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompleted4);
                         topMovie4 = new ObservableCollection<movieModel1>();
                         toplistBox4.ItemsSource = topMovie4;
                     }
@@ -591,7 +591,7 @@ namespace WinDou.WinDou
                         WebClient webClient5 = new WebClient();
                         // start=100 gives places 101 to 125.
                         webClient5.DownloadStringAsync(new Uri("http://movie.douban.com/top250?start=100"));
-                        webClient5.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClenet_DownloadStringCompleted5);
+                        webClient5.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompleted5);
                         topMovie5 = new ObservableCollection<movieModel1>();
                         toplistBox5.ItemsSource = topMovie5;
                     }
@@ -605,7 +605,7 @@ namespace WinDou.WinDou
                         WebClient webClient6 = new WebClient();
                         // start=125 gives places 126 to 150.
                         webClient6.DownloadStringAsync(new Uri("http://movie.douban.com/top250?start=125"));
-                        webClient6.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClenet_DownloadStringCompleted6);
+                        webClient6.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompleted6);
                         topMovie6 = new ObservableCollection<movieModel1>();
                         toplistBox6.ItemsSource = topMovie6;
                     }
@@ -619,7 +619,7 @@ namespace WinDou.WinDou
                         WebClient webClient7 = new WebClient();
                         // start=150 gives places 151 to 175.
                         webClient7.DownloadStringAsync(new Uri("http://movie.douban.com/top250?start=150"));
-                        webClient7.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClenet_DownloadStringCompleted7);
+                        webClient7.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompleted7);
                         topMovie7 = new ObservableCollection<movieModel1>();
                         toplistBox7.ItemsSource = topMovie7;
                     }
@@ -633,7 +633,7 @@ namespace WinDou.WinDou
                         WebClient webClient8 = new WebClient();
                         // start=175 gives places 176 to 200.
                         webClient8.DownloadStringAsync(new Uri("http://movie.douban.com/top250?start=175"));
-                        webClient8.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClenet_DownloadStringCompleted8);
+                        webClient8.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompleted8);
                         topMovie8 = new ObservableCollection<movieModel1>();
                         toplistBox8.ItemsSource = topMovie8;
                     }
@@ -647,7 +647,7 @@ namespace WinDou.WinDou
                         WebClient webClient9 = new WebClient();
                         // start=200 gives places 201 to 225.
                         webClient9.DownloadStringAsync(new Uri("http://movie.douban.com/top250?start=200"));
-                        webClient9.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClenet_DownloadStringCompleted9);
+                        webClient9.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompleted9);
                         topMovie9 = new ObservableCollection<movieModel1>();
                         toplistBox9.ItemsSource = topMovie9;
                     }
@@ -661,7 +661,7 @@ namespace WinDou.WinDou
                         WebClient webClient10 = new WebClient();
                         // start=225 gives the last page, places 226 to 250.
                         webClient10.DownloadStringAsync(new Uri("http://movie.douban.com/top250?start=225"));
-                        webClient10.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClenet_DownloadStringCompleted10);
+                        webClient10.DownloadStringCompleted += new DownloadStringCompletedEventHandler(webClient_DownloadStringCompleted10);
                         topMovie10 = new ObservableCollection<movieModel1>();
                         toplistBox10.ItemsSource = topMovie10;
                     }
