@@ -148,12 +148,12 @@ namespace WinDou.WinDou
                 }
                 // Only the values 1 to 5 set the stars and tranRate. Any other value shows the
                 // rating labels but leaves the stars unchanged.
-                foreach (XElement innerImg in innerData.Descendants(gd + "rating"))
+                foreach (XElement innerRating in innerData.Descendants(gd + "rating"))
                 {
                     string rat = "";
                     rate1TextBlock.Visibility = System.Windows.Visibility.Visible;
                     rateTextBlock.Visibility = System.Windows.Visibility.Visible;
-                    rat = innerImg.Attribute("value").Value;
+                    rat = innerRating.Attribute("value").Value;
                     if (rat == "1")
                     {
                         rating.Text = "★☆☆☆☆";
@@ -246,11 +246,11 @@ namespace WinDou.WinDou
                 // link, if present, supplies it and hides the add buttons.
                 if (collectionID == "")
                 {
-                    foreach (XElement innerImg in xdoc.Descendants(aw + "link"))
+                    foreach (XElement innerLink in xdoc.Descendants(aw + "link"))
                     {
-                        if (innerImg.Attribute("rel").Value == "collection")
+                        if (innerLink.Attribute("rel").Value == "collection")
                         {                            
-                            string str = innerImg.Attribute("href").Value;
+                            string str = innerLink.Attribute("href").Value;
                             // Every digit of the href is kept, in order. For example,
                             // ".../collection/12345" gives "12345".
                             for (int i = 0; i < str.Length; i++)
@@ -324,11 +324,11 @@ namespace WinDou.WinDou
                     }
                 }
 
-                foreach (XElement innerImg in innerData.Descendants(gd + "rating"))
+                foreach (XElement innerRating in innerData.Descendants(gd + "rating"))
                 {
                     // This is the community average. The user's own score comes from the
                     // collection request.
-                    rateTextBlock.Text = innerImg.Attribute("average").Value;
+                    rateTextBlock.Text = innerRating.Attribute("average").Value;
                     rate1TextBlock.Visibility = System.Windows.Visibility.Visible;
                     rateTextBlock.Visibility = System.Windows.Visibility.Visible;
                 }

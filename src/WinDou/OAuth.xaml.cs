@@ -73,9 +73,8 @@ namespace WinDou.WinDou
 
             if (!string.IsNullOrEmpty(parameters))
             {
-                foreach (string parameter12 in parameters.Split(new char[] { '&' }))
+                foreach (string parameter in parameters.Split(new char[] { '&' }))
                 {
-                    string parameter = parameter12;
                     if (!string.IsNullOrEmpty(parameter))
                     {
                         if (parameter.IndexOf('=') > -1)
@@ -139,12 +138,12 @@ namespace WinDou.WinDou
             else
             {
             // Step 1: OAuth获取临时Request Token
-            string nonce, normalizedParameters;
+            string normalizedUrl, normalizedParameters;
             Uri uriMethod = requestTokenUri;
             string strNonce = oAuth.GenerateNonce();
             string strTimeStamp = oAuth.GenerateTimeStamp();
 
-            string signature = HttpUtility.UrlEncode(oAuth.GenerateSignature(uriMethod, apiKey, apiKeySecret, string.Empty, string.Empty, "GET", strTimeStamp, strNonce, OAuthBase.SignatureTypes.HMACSHA1, out nonce, out normalizedParameters));
+            string signature = HttpUtility.UrlEncode(oAuth.GenerateSignature(uriMethod, apiKey, apiKeySecret, string.Empty, string.Empty, "GET", strTimeStamp, strNonce, OAuthBase.SignatureTypes.HMACSHA1, out normalizedUrl, out normalizedParameters));
 
             StringBuilder parameters = new StringBuilder("/service/auth/request_token");
             parameters.AppendFormat("?oauth_consumer_key={0}&", this.apiKey);
@@ -226,15 +225,14 @@ namespace WinDou.WinDou
               foreach (XElement g in items)
               {          
                       string title = g.Element(atomns + "title").Value;
-                      string SAYINGS_ID = g.Element(atomns + "id").Value;
+                      string entryID = g.Element(atomns + "id").Value;
                       string id = "";
-                      string str1 = SAYINGS_ID;
                       int i;
-                      for (i = 0; i < str1.Length; i++)
+                      for (i = 0; i < entryID.Length; i++)
                       {
-                          if ((Convert.ToChar(SAYINGS_ID.Substring(i, 1)) >= '0') && (Convert.ToChar(str1.Substring(i, 1)) <= '9'))
+                          if ((Convert.ToChar(entryID.Substring(i, 1)) >= '0') && (Convert.ToChar(entryID.Substring(i, 1)) <= '9'))
                           {
-                              id += str1.Substring(i, 1);
+                              id += entryID.Substring(i, 1);
                           }
                       }               
                       string location = (string)g.Element(ns1+"location") ?? "";  
@@ -276,11 +274,11 @@ namespace WinDou.WinDou
             // 显示progress 
             gProgress.ShowProgress();
 
-            string nonce, normalizedParameters;
+            string normalizedUrl, normalizedParameters;
             Uri uriMethod = accessTokenUri;
             string strNonce = oAuth.GenerateNonce();
             string strTimeStamp = oAuth.GenerateTimeStamp();
-            string signature = HttpUtility.UrlEncode(oAuth.GenerateSignature(uriMethod, apiKey , apiKeySecret, requestToken, requestTokenSecret , "GET", strTimeStamp, strNonce, OAuthBase.SignatureTypes.HMACSHA1, out nonce, out normalizedParameters));
+            string signature = HttpUtility.UrlEncode(oAuth.GenerateSignature(uriMethod, apiKey , apiKeySecret, requestToken, requestTokenSecret , "GET", strTimeStamp, strNonce, OAuthBase.SignatureTypes.HMACSHA1, out normalizedUrl, out normalizedParameters));
 
             StringBuilder parameters = new StringBuilder("/service/auth/access_token");
             parameters.AppendFormat("?oauth_consumer_key={0}&", this.apiKey);

@@ -32,7 +32,7 @@ namespace WinDou.WinDou
         /// </summary>
         public ObservableCollection<watchModel> watch { get; set; }
         public string uri ="";
-        public string icon111 = "";
+        public string icon = "";
         /// <summary>
         /// Set from the "userid" query string on every navigation to this page; every request URL
         /// and the movie page links are built from it.
@@ -120,13 +120,13 @@ namespace WinDou.WinDou
             {
                 if (collection.Attribute("rel").Value == "icon")
                 {
-                    icon111 = collection.Attribute("href").Value;
-                    string strA = collection.Attribute("href").Value;
+                    icon = collection.Attribute("href").Value;
+                    string url = collection.Attribute("href").Value;
 
                     // Builds the large avatar URL by inserting "l" at position 29 of the icon
                     // href, so an icon URL shorter than 29 characters throws here.
-                    string url111 = strA.Substring(0, 29) + "l"+ strA.Substring(29);
-                    image1.Source = new BitmapImage(new Uri(url111, UriKind.Absolute));
+                    string largeUrl = url.Substring(0, 29) + "l"+ url.Substring(29);
+                    image1.Source = new BitmapImage(new Uri(largeUrl, UriKind.Absolute));
                 }
 
             }
@@ -241,16 +241,16 @@ namespace WinDou.WinDou
                 // The entry id is a full URI; only its digits are kept to form the next user id,
                 // e.g. ".../people/1234" gives "1234". Any digit elsewhere in the URI would be
                 // kept as well.
-                string watchidgothis = watch[watchListbox.SelectedIndex].ID;
+                string entryID = watch[watchListbox.SelectedIndex].ID;
             
                 string watchid = "";
 
-                for (int i = 0; i < watchidgothis.Length; i++)
+                for (int i = 0; i < entryID.Length; i++)
                 {
-                    if (Convert.ToChar(watchidgothis.Substring(i, 1)) >= '0' &&
-                     Convert.ToChar(watchidgothis.Substring(i, 1)) <= '9')
+                    if (Convert.ToChar(entryID.Substring(i, 1)) >= '0' &&
+                     Convert.ToChar(entryID.Substring(i, 1)) <= '9')
                     {
-                        watchid += watchidgothis.Substring(i, 1);
+                        watchid += entryID.Substring(i, 1);
                     }
 
                 }
@@ -359,7 +359,7 @@ namespace WinDou.WinDou
             else
             {
                 // The uri and icon are the site's own addresses; the name may hold & = # and is escaped.
-                NavigationService.Navigate(new Uri("/WinDou/doumailSend.xaml?uri=" + uri + "&name=" + Uri.EscapeDataString(name11.Text) + "&icon=" + icon111, UriKind.Relative));
+                NavigationService.Navigate(new Uri("/WinDou/doumailSend.xaml?uri=" + uri + "&name=" + Uri.EscapeDataString(name11.Text) + "&icon=" + icon, UriKind.Relative));
             }
         }
 

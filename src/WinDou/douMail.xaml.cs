@@ -299,28 +299,28 @@ namespace WinDou.WinDou {
             // SelectedIndex is -1 when the selection is cleared, and nothing is opened then.
             if(inBox.SelectedIndex != -1) {
                 string id = doumailInbox[inBox.SelectedIndex].id;
-                string a = "";
+                string doumailID = "";
                 // Keeps only the digits of the entry id, so an id like ".../doumail/123" passes
                 // 123. An id with no digits passes an empty doumailID.
-                foreach(char enumerable in id) {
-                    if(Convert.ToChar(enumerable) >= '0' && Convert.ToChar(enumerable) <= '9') {
-                        a += enumerable;
+                foreach(char c in id) {
+                    if(Convert.ToChar(c) >= '0' && Convert.ToChar(c) <= '9') {
+                        doumailID += c;
                     }
                 }
-                NavigationService.Navigate(new Uri("/WinDou/doumailIn.xaml?doumailID=" + a, UriKind.Relative));
+                NavigationService.Navigate(new Uri("/WinDou/doumailIn.xaml?doumailID=" + doumailID, UriKind.Relative));
                 inBox.SelectedIndex = -1;
             }
         }
         private void outBox_SelectionChanged(object sender, SelectionChangedEventArgs e) {
             if(outBox.SelectedIndex != -1) {
                 string id = doumailOutbox[outBox.SelectedIndex].id;
-                string a = "";
-                foreach(char enumerable in id) {
-                    if(Convert.ToChar(enumerable) >= '0' && Convert.ToChar(enumerable) <= '9') {
-                        a += enumerable;
+                string doumailID = "";
+                foreach(char c in id) {
+                    if(Convert.ToChar(c) >= '0' && Convert.ToChar(c) <= '9') {
+                        doumailID += c;
                     }
                 }
-                NavigationService.Navigate(new Uri("/WinDou/doumailOut.xaml?doumailID=" + a, UriKind.Relative));
+                NavigationService.Navigate(new Uri("/WinDou/doumailOut.xaml?doumailID=" + doumailID, UriKind.Relative));
                 outBox.SelectedIndex = -1;
             }
         }

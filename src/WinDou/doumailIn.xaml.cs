@@ -20,7 +20,7 @@ namespace WinDou.WinDou
     {
         private string doumailID = "";
         public string uri = "";
-        public string icon111 = "";
+        public string icon = "";
         private UCProgress gProgress =null;
         // Constructor
         public doumailIn()
@@ -73,51 +73,51 @@ namespace WinDou.WinDou
             XDocument xdoc = XDocument.Parse(XMLfile);
             
             XNamespace ns = "http://www.w3.org/2005/Atom";
-            foreach (XElement pole in xdoc.Descendants(ns + "author"))
+            foreach (XElement author in xdoc.Descendants(ns + "author"))
             {
-                foreach (XElement wall in pole.Descendants(ns + "link"))
+                foreach (XElement link in author.Descendants(ns + "link"))
                 {
                     // Every author link is read, but only the one with rel "icon" is used for the
                     // picture.
-                    if (wall.Attribute("rel").Value == "icon")
+                    if (link.Attribute("rel").Value == "icon")
                     {
                         // The unmodified icon URL is kept for the reply page; only the displayed
                         // picture uses the altered one.
-                        icon111 = wall.Attribute("href").Value;
-                        string url = wall.Attribute("href").Value;
+                        icon = link.Attribute("href").Value;
+                        string url = link.Attribute("href").Value;
 
                         // Inserts "l" after the first 29 characters of the icon URL; a URL shorter
                         // than 29 characters throws here.
-                        string url1 = url.Substring(0, 29) + "l" + url.Substring(29);
-                        image1.Source = new BitmapImage(new System.Uri(url1));
+                        string largeUrl = url.Substring(0, 29) + "l" + url.Substring(29);
+                        image1.Source = new BitmapImage(new System.Uri(largeUrl));
                     }
                 }
                 // If several elements match, the last one wins for name, uri, title, content and
                 // time.
-                foreach (XElement wall in pole.Descendants(ns + "name"))
+                foreach (XElement nameElement in author.Descendants(ns + "name"))
                 {
-                    name.Text = wall.Value;
+                    name.Text = nameElement.Value;
                 }
-                foreach (XElement wall in pole.Descendants(ns + "uri"))
+                foreach (XElement uriElement in author.Descendants(ns + "uri"))
                 {
-                    uri = wall.Value;
+                    uri = uriElement.Value;
                 }
 
             }
-            foreach (XElement pole2 in xdoc.Descendants(ns + "title"))
+            foreach (XElement titleElement in xdoc.Descendants(ns + "title"))
             {
-                title.Text = pole2.Value;
+                title.Text = titleElement.Value;
             }
-            foreach (XElement pole4 in xdoc.Descendants(ns + "content"))
+            foreach (XElement contentElement in xdoc.Descendants(ns + "content"))
             {
-                content.Text = pole4.Value;
+                content.Text = contentElement.Value;
             }
-            foreach (XElement poleb in xdoc.Descendants(ns + "published"))
+            foreach (XElement publishedElement in xdoc.Descendants(ns + "published"))
             {
                 string YMD = "";
                 string H = "";
 
-                string text = poleb.Value;
+                string text = publishedElement.Value;
                 // Takes characters 0-9 and 11-15 of the published stamp, so
                 // "2012-03-05T14:22:10+08:00" shows as "2012-03-05 14:22". Stamps under 16
                 // characters throw.
@@ -160,7 +160,7 @@ namespace WinDou.WinDou
         private void button1_Click(object sender, RoutedEventArgs e)
         {
             // The name is escaped, as it may hold "&" or "#"; the frame decodes it for doumailSend.
-            NavigationService.Navigate(new Uri("/WinDou/doumailSend.xaml?uri=" + uri + "&name=" + Uri.EscapeDataString(name.Text) + "&icon=" + icon111, UriKind.Relative));    
+            NavigationService.Navigate(new Uri("/WinDou/doumailSend.xaml?uri=" + uri + "&name=" + Uri.EscapeDataString(name.Text) + "&icon=" + icon, UriKind.Relative));    
         }
 
         private void button2_Click(object sender, RoutedEventArgs e)

@@ -84,9 +84,9 @@ namespace WinDou.WinDou
                 }
 
                 //处理名字
-                foreach (var idValue in item.Descendants(ns + "name"))
+                foreach (var nameValue in item.Descendants(ns + "name"))
                 {
-                    name.Text = idValue.Value;
+                    name.Text = nameValue.Value;
                 }
             }
 

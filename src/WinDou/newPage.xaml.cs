@@ -15,17 +15,17 @@ namespace WinDou.WinDou
 {
     public partial class newPage : PhoneApplicationPage
     {
-        private ObservableCollection<movieModel1> bt;
+        private ObservableCollection<movieModel1> newMovieList;
         /// <summary>
         /// The list is bound to this collection, so replacing it through the setter does not rebind
         /// newlistBox1. Only the instance assigned in the constructor is shown.
         /// </summary>
         public ObservableCollection<movieModel1> newMovie1
         {
-            get { return bt; }
+            get { return newMovieList; }
             set
             {
-                bt = value;
+                newMovieList = value;
             }
         }
 

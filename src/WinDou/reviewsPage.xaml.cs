@@ -22,7 +22,7 @@ namespace WinDou.WinDou
         /// <summary>
         /// Items bound to the reviewsReviews list box; each Add shows a new comment row.
         /// </summary>
-        public ObservableCollection<reviewsReviews> reviewss { get; set; }
+        public ObservableCollection<reviewsReviews> reviewComments { get; set; }
 
 
         private String reviewID = "";
@@ -35,11 +35,11 @@ namespace WinDou.WinDou
         {
             InitializeComponent();
             gProgress = new UCProgress();
-            reviewss = new ObservableCollection<reviewsReviews>();
+            reviewComments = new ObservableCollection<reviewsReviews>();
 
             // The list box and the model class share the name reviewsReviews; here it means the
             // XAML control.
-            reviewsReviews.ItemsSource = reviewss;
+            reviewsReviews.ItemsSource = reviewComments;
  
         }
 
@@ -89,9 +89,9 @@ namespace WinDou.WinDou
 
             foreach (HtmlNode comment in commentsCollection)
             {
-                reviewsReviews reviewss1 = new reviewsReviews();
+                reviewsReviews reviewComment = new reviewsReviews();
                 String time = comment.SelectSingleNode(".//span").InnerText;
-                reviewss1.time = time;
+                reviewComment.time = time;
                 
                 // Takes all text of the comment node, then strips the time and literal nbsp
                 // entities from it.
@@ -100,8 +100,8 @@ namespace WinDou.WinDou
                 saying = saying.Replace(@"&nbsp;", "");
                 
                 
-                reviewss1.saying = saying;
-                reviewss.Add(reviewss1);
+                reviewComment.saying = saying;
+                reviewComments.Add(reviewComment);
             }                 
         }
 

@@ -75,22 +75,22 @@ namespace WinDou.WinDou
             // while an empty page leaves them as they were.
             foreach (XElement el in xdoc.Descendants(atom + "entry"))
                 {
-                    watchModel movie = new watchModel();
+                    watchModel person = new watchModel();
                     foreach (XElement el2 in el.Descendants(atom + "link"))
                     {
                         // Every link in an entry must carry a rel attribute, or reading its Value
                         // throws. When several icon links exist, the last one wins.
                         if (el2.Attribute("rel").Value == "icon")
                         {
-                            movie.Icon = el2.Attribute("href").Value;
+                            person.Icon = el2.Attribute("href").Value;
                         }
                     }
-                    movie.Title = el.Element(atom + "title").Value;
-                    movie.ID = el.Element(atom + "id").Value;
+                    person.Title = el.Element(atom + "title").Value;
+                    person.ID = el.Element(atom + "id").Value;
                     // Each entry must contain db:signature, otherwise Element returns null and
                     // Value throws.
-                    movie.Sign = el.Element(db + "signature").Value;
-                    watch.Add(movie);
+                    person.Sign = el.Element(db + "signature").Value;
+                    watch.Add(person);
                     LoadingText.Visibility = Visibility.Collapsed;
                     progressBar1.Visibility = Visibility.Collapsed;
                     progressBar2.Visibility = Visibility.Collapsed;
