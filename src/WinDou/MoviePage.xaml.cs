@@ -268,13 +268,12 @@ namespace WinDou.WinDou
             // non-empty page clears them on its first entry.
             foreach (XElement entry in xdoc.Descendants(nsAtom + "entry"))
             {
-                movieModel myBook = new movieModel();
+                movieModel movie = new movieModel();
 
                 //影评
                 if (entry.Element(nsAtom + "summary") != null)
                 {
-                    string summary = entry.Element(nsAtom + "summary").Value;
-                    myBook.mySummary = summary;
+                    movie.mySummary = entry.Element(nsAtom + "summary").Value;
                 }
                 //电影id，名字，封面链接，收藏链接
                 foreach (XElement subject in entry.Descendants(ns + "subject"))
@@ -282,13 +281,11 @@ namespace WinDou.WinDou
                     // If a subject holds several ids or titles, the last one wins.
                     foreach (XElement id in subject.Descendants(nsAtom + "id"))
                     {
-                        string entryid = id.Value;
-                        myBook.id = entryid;
+                        movie.id = id.Value;
                     }
                     foreach (XElement title in subject.Descendants(nsAtom + "title"))
                     {
-                        string mytitle = title.Value;
-                        myBook.title = mytitle;
+                        movie.title = title.Value;
                     }
                     foreach (XElement link in subject.Descendants(nsAtom + "link"))
                     {
@@ -296,43 +293,42 @@ namespace WinDou.WinDou
                         // stays null when the collection link is absent.
                         if (link.Attribute("rel").Value == "image")
                         {
-                            string image = link.Attribute("href").Value;
-                            myBook.image = image;
+                            movie.image = link.Attribute("href").Value;
                         }
                         if (link.Attribute("rel").Value == "collection")
                         {
-                            myBook.collectionID = link.Attribute("href").Value;
+                            movie.collectionID = link.Attribute("href").Value;
                         }
                     }
                     // Matching attributes are joined in document order, each followed by "/". For
                     // example, pubdate 2010 and country China give "2010/China/", with a trailing
                     // slash.
-                    myBook.Attribute = "";
+                    movie.Attribute = "";
                     foreach (XElement attribute in subject.Descendants(ns + "attribute"))
                     {
                         if (attribute.Attribute("name").Value == "pubdate")
                         {
-                            myBook.Attribute += attribute.Value+"/";
+                            movie.Attribute += attribute.Value+"/";
                         }
                         if (attribute.Attribute("name").Value == "cast")
                         {
-                            myBook.Attribute += attribute.Value+"/";
+                            movie.Attribute += attribute.Value+"/";
                         }
                         if (attribute.Attribute("name").Value == "country")
                         {
-                            myBook.Attribute += attribute.Value+"/";
+                            movie.Attribute += attribute.Value+"/";
                         }
                         if (attribute.Attribute("name").Value == "director")
                         {
-                            myBook.Attribute += attribute.Value+"/";
+                            movie.Attribute += attribute.Value+"/";
                         }
                         if (attribute.Attribute("name").Value == "aka")
                         {
-                            myBook.Attribute += attribute.Value+"/";
+                            movie.Attribute += attribute.Value+"/";
                         }
                         if (attribute.Attribute("name").Value == "language")
                         {
-                            myBook.Attribute += attribute.Value+"/";
+                            movie.Attribute += attribute.Value+"/";
                         }
                     }
                     // Ratings 1 to 5 become one to five filled stars out of five, for example 3
@@ -342,31 +338,30 @@ namespace WinDou.WinDou
                     {
                         foreach (XElement rating in entry.Descendants(gd + "rating"))
                         {
-                            string myrating = "";
-                            myrating = rating.Attribute("value").Value;
+                            string myrating = rating.Attribute("value").Value;
                             if (myrating == "1")
                             {
-                                myBook.rating = "★☆☆☆☆";
+                                movie.rating = "★☆☆☆☆";
                             }
                             else if (myrating == "2")
                             {
-                                myBook.rating = "★★☆☆☆";
+                                movie.rating = "★★☆☆☆";
                             }
                             else if (myrating == "3")
                             {
-                                myBook.rating = "★★★☆☆";
+                                movie.rating = "★★★☆☆";
                             }
                             else if (myrating == "4")
                             {
-                                myBook.rating = "★★★★☆";
+                                movie.rating = "★★★★☆";
                             }
                             else if (myrating == "5")
                             {
-                                myBook.rating = "★★★★★";
+                                movie.rating = "★★★★★";
                             }
                             else
                             {
-                                myBook.rating = "";
+                                movie.rating = "";
                             }
                         }
                     }
@@ -379,10 +374,10 @@ namespace WinDou.WinDou
                         {
                             tagstring = tagstring + " " + tag.Attribute("name").Value;
                         }
-                        myBook.tags = tagstring;
+                        movie.tags = tagstring;
 
                     }
-                    watchedMovie.Add(myBook);
+                    watchedMovie.Add(movie);
                     LoadingText.Visibility = Visibility.Collapsed;
                     progressBar1.Visibility = Visibility.Collapsed;
                     progressBar2.Visibility = Visibility.Collapsed;
@@ -453,66 +448,62 @@ namespace WinDou.WinDou
             }
             foreach (XElement entry in xdoc.Descendants(nsAtom + "entry"))
             {
-                movieModel myBook = new movieModel();
+                movieModel movie = new movieModel();
 
                 //影评
                 if (entry.Element(nsAtom + "summary") != null)
                 {
-                    string summary = entry.Element(nsAtom + "summary").Value;
-                    myBook.mySummary = summary;
+                    movie.mySummary = entry.Element(nsAtom + "summary").Value;
                 }
                 //电影id，名字，封面链接，收藏链接
                 foreach (XElement subject in entry.Descendants(ns + "subject"))
                 {
                     foreach (XElement id in subject.Descendants(nsAtom + "id"))
                     {
-                        string entryid = id.Value;
-                        myBook.id = entryid;
+                        movie.id = id.Value;
                     }
                     foreach (XElement title in subject.Descendants(nsAtom + "title"))
                     {
-                        string mytitle = title.Value;
-                        myBook.title = mytitle;
+                        movie.title = title.Value;
                     }
                     foreach (XElement link in subject.Descendants(nsAtom + "link"))
                     {
                         if (link.Attribute("rel").Value == "image")
                         {
-                            string image = link.Attribute("href").Value;
-                            myBook.image = image;
+                            movie.image = link.Attribute("href").Value;
                         }
                         if (link.Attribute("rel").Value == "collection")
                         {
-                            myBook.collectionID = link.Attribute("href").Value;
+                            movie.collectionID = link.Attribute("href").Value;
                         }
                     }
                     // Attributes are joined with a trailing "/", as in the watched list.
-                    myBook.Attribute = "";
+                    movie.Attribute = "";
                     foreach (XElement attribute in subject.Descendants(ns + "attribute"))
                     {
                         if (attribute.Attribute("name").Value == "pubdate")
                         {
-                            myBook.Attribute += attribute.Value+"/";
+                            movie.Attribute += attribute.Value+"/";
                         }
                         if (attribute.Attribute("name").Value == "cast")
                         {
-                            myBook.Attribute += attribute.Value+"/";
+                            movie.Attribute += attribute.Value+"/";
                         }
                         if (attribute.Attribute("name").Value == "country")
                         {
-                            myBook.Attribute += attribute.Value+"/";
+                            movie.Attribute += attribute.Value+"/";
                         }
                         if (attribute.Attribute("name").Value == "director")
                         {
-                            myBook.Attribute += attribute.Value+"/";
+                            movie.Attribute += attribute.Value+"/";
                         }
                         if (attribute.Attribute("name").Value == "aka")
                         {
-                            myBook.Attribute += attribute.Value+"/";
+                            movie.Attribute += attribute.Value+"/";
                         }
                         if (attribute.Attribute("name").Value == "language")
                         {
-                            myBook.Attribute += attribute.Value+"/";
+                            movie.Attribute += attribute.Value+"/";
                         }
                     }
                     // The tag text is built the same way as in the watched list.
@@ -523,10 +514,10 @@ namespace WinDou.WinDou
                         {
                             tagstring = tagstring + " " + tag.Attribute("name").Value;
                         }
-                        myBook.tags = tagstring;
+                        movie.tags = tagstring;
 
                     }
-                    wishMovie.Add(myBook);
+                    wishMovie.Add(movie);
                     LoadingText1.Visibility = Visibility.Collapsed;
                     progressBar3.Visibility = Visibility.Collapsed;
                     progressBar4.Visibility = Visibility.Collapsed;
@@ -595,65 +586,61 @@ namespace WinDou.WinDou
             }
             foreach (XElement entry in xdoc.Descendants(nsAtom + "entry"))
             {
-                movieModel myBook = new movieModel();
+                movieModel movie = new movieModel();
 
                 //影评
                 if (entry.Element(nsAtom + "summary") != null)
                 {
-                    string summary = entry.Element(nsAtom + "summary").Value;
-                    myBook.mySummary = summary;
+                    movie.mySummary = entry.Element(nsAtom + "summary").Value;
                 }
                 //电影id，名字，封面链接，收藏链接
                 foreach (XElement subject in entry.Descendants(ns + "subject"))
                 {
                     foreach (XElement id in subject.Descendants(nsAtom + "id"))
                     {
-                        string entryid = id.Value;
-                        myBook.id = entryid;
+                        movie.id = id.Value;
                     }
                     foreach (XElement title in subject.Descendants(nsAtom + "title"))
                     {
-                        string mytitle = title.Value;
-                        myBook.title = mytitle;
+                        movie.title = title.Value;
                     }
                     foreach (XElement link in subject.Descendants(nsAtom + "link"))
                     {
                         if (link.Attribute("rel").Value == "image")
                         {
-                            string image = link.Attribute("href").Value;
-                            myBook.image = image;
+                            movie.image = link.Attribute("href").Value;
                         }
                         if (link.Attribute("rel").Value == "collection")
                         {
-                            myBook.collectionID = link.Attribute("href").Value;
+                            movie.collectionID = link.Attribute("href").Value;
                         }
                     }
-                    myBook.Attribute = "";
+                    movie.Attribute = "";
                     foreach (XElement attribute in subject.Descendants(ns + "attribute"))
                     {
                         if (attribute.Attribute("name").Value == "pubdate")
                         {
-                            myBook.Attribute += attribute.Value+"/";
+                            movie.Attribute += attribute.Value+"/";
                         }
                         if (attribute.Attribute("name").Value == "cast")
                         {
-                            myBook.Attribute += attribute.Value+"/";
+                            movie.Attribute += attribute.Value+"/";
                         }
                         if (attribute.Attribute("name").Value == "country")
                         {
-                            myBook.Attribute += attribute.Value+"/";
+                            movie.Attribute += attribute.Value+"/";
                         }
                         if (attribute.Attribute("name").Value == "director")
                         {
-                            myBook.Attribute += attribute.Value+"/";
+                            movie.Attribute += attribute.Value+"/";
                         }
                         if (attribute.Attribute("name").Value == "aka")
                         {
-                            myBook.Attribute += attribute.Value+"/";
+                            movie.Attribute += attribute.Value+"/";
                         }
                         if (attribute.Attribute("name").Value == "language")
                         {
-                            myBook.Attribute += attribute.Value+"/";
+                            movie.Attribute += attribute.Value+"/";
                         }
                     }
                     // Ratings 1 to 5 map to stars, and any other value is blank; the last rating
@@ -662,31 +649,30 @@ namespace WinDou.WinDou
                     {
                         foreach (XElement rating in entry.Descendants(gd + "rating"))
                         {
-                            string myrating = "";
-                            myrating = rating.Attribute("value").Value;
+                            string myrating = rating.Attribute("value").Value;
                             if (myrating == "1")
                             {
-                                myBook.rating = "★☆☆☆☆";
+                                movie.rating = "★☆☆☆☆";
                             }
                             else if (myrating == "2")
                             {
-                                myBook.rating = "★★☆☆☆";
+                                movie.rating = "★★☆☆☆";
                             }
                             else if (myrating == "3")
                             {
-                                myBook.rating = "★★★☆☆";
+                                movie.rating = "★★★☆☆";
                             }
                             else if (myrating == "4")
                             {
-                                myBook.rating = "★★★★☆";
+                                movie.rating = "★★★★☆";
                             }
                             else if (myrating == "5")
                             {
-                                myBook.rating = "★★★★★";
+                                movie.rating = "★★★★★";
                             }
                             else
                             {
-                                myBook.rating = "";
+                                movie.rating = "";
                             }
                         }
                     }
@@ -697,10 +683,10 @@ namespace WinDou.WinDou
                         {
                             tagstring = tagstring + " " + tag.Attribute("name").Value;
                         }
-                        myBook.tags = tagstring;
+                        movie.tags = tagstring;
 
                     }
-                    watchingMovie.Add(myBook);
+                    watchingMovie.Add(movie);
 
                     LoadingText2.Visibility = Visibility.Collapsed;
                     progressBar5.Visibility = Visibility.Collapsed;
@@ -754,8 +740,7 @@ namespace WinDou.WinDou
             double MaxValue=0.0;
             if (value != null && maximum != null)
             {
-                double doubleValue;
-	            doubleValue=(double)value;
+                double doubleValue = (double)value;
 	            // Subtracting 1 lets a position just short of the end count as the end. Nothing
 	            // happens while the previous page is still loading.
 	            MaxValue=(double)maximum-1;
@@ -808,8 +793,7 @@ namespace WinDou.WinDou
             double MaxValue = 0.0;
             if (value != null && maximum != null)
             {
-                double doubleValue;
-                doubleValue = (double)value;
+                double doubleValue = (double)value;
                 MaxValue = (double)maximum-1;
                 if (doubleValue >= MaxValue && !loadingWish)
                 {
@@ -854,8 +838,7 @@ namespace WinDou.WinDou
             double MaxValue = 0.0;
             if (value != null && maximum != null)
             {
-                double doubleValue;
-                doubleValue = (double)value;
+                double doubleValue = (double)value;
                 MaxValue = (double)maximum - 1;
                 if (doubleValue >= MaxValue && !loadingWatching)
                 {
@@ -926,27 +909,25 @@ namespace WinDou.WinDou
                 string strCollectionID = watchedMovie[watchedListbox.SelectedIndex].collectionID;
                 string strID1 = "";
                 string strCollectID = "";
-                string strTemp = strID;
-                string strTemp1 = strCollectionID;
                 // Keeps only the digits of the id, concatenated in order. For example,
                 // ".../movie/subject/1292052" gives "1292052", but every digit anywhere in the
                 // string is kept.
-                for (int n = 0; n < strTemp.Length; n++)
+                for (int n = 0; n < strID.Length; n++)
                 {
-                    if (Convert.ToChar(strID.Substring(n, 1)) >= '0' && Convert.ToChar(strTemp.Substring(n, 1)) <= '9')
+                    if (Convert.ToChar(strID.Substring(n, 1)) >= '0' && Convert.ToChar(strID.Substring(n, 1)) <= '9')
                     {
-                        strID1 += strTemp.Substring(n, 1);
+                        strID1 += strID.Substring(n, 1);
                     }
                 }
                 // With no collection link, collectionID is null and an empty collectionID is
                 // passed to the detail page.
-                if (strTemp1 != null)
+                if (strCollectionID != null)
                 {
-                    for (int n = 0; n < strTemp1.Length; n++)
+                    for (int n = 0; n < strCollectionID.Length; n++)
                     {
-                        if (Convert.ToChar(strCollectionID.Substring(n, 1)) >= '0' && Convert.ToChar(strTemp1.Substring(n, 1)) <= '9')
+                        if (Convert.ToChar(strCollectionID.Substring(n, 1)) >= '0' && Convert.ToChar(strCollectionID.Substring(n, 1)) <= '9')
                         {
-                            strCollectID += strTemp1.Substring(n, 1);
+                            strCollectID += strCollectionID.Substring(n, 1);
                         }
                     }
                 }
@@ -964,23 +945,21 @@ namespace WinDou.WinDou
                 string strCollectionID = wishMovie[wishListbox.SelectedIndex].collectionID;
                 string strID1 = "";
                 string strCollectID = "";
-                string strTemp = strID;
-                string strTemp1 = strCollectionID;
                 // Reduces the id to its digits, as in the watched list.
-                for (int n = 0; n < strTemp.Length; n++)
+                for (int n = 0; n < strID.Length; n++)
                 {
-                    if (Convert.ToChar(strID.Substring(n, 1)) >= '0' && Convert.ToChar(strTemp.Substring(n, 1)) <= '9')
+                    if (Convert.ToChar(strID.Substring(n, 1)) >= '0' && Convert.ToChar(strID.Substring(n, 1)) <= '9')
                     {
-                        strID1 += strTemp.Substring(n, 1);
+                        strID1 += strID.Substring(n, 1);
                     }
                 }
-                if (strTemp1 != null)
+                if (strCollectionID != null)
                 {
-                    for (int n = 0; n < strTemp1.Length; n++)
+                    for (int n = 0; n < strCollectionID.Length; n++)
                     {
-                        if (Convert.ToChar(strCollectionID.Substring(n, 1)) >= '0' && Convert.ToChar(strTemp1.Substring(n, 1)) <= '9')
+                        if (Convert.ToChar(strCollectionID.Substring(n, 1)) >= '0' && Convert.ToChar(strCollectionID.Substring(n, 1)) <= '9')
                         {
-                            strCollectID += strTemp1.Substring(n, 1);
+                            strCollectID += strCollectionID.Substring(n, 1);
                         }
                     }
                 }
@@ -998,23 +977,21 @@ namespace WinDou.WinDou
                 string strCollectionID = watchingMovie[watchingListbox.SelectedIndex].collectionID;
                 string strID1 = "";
                 string strCollectID = "";
-                string strTemp = strID;
-                string strTemp1 = strCollectionID;
                 // Reduces the id to its digits, as in the watched list.
-                for (int n = 0; n < strTemp.Length; n++)
+                for (int n = 0; n < strID.Length; n++)
                 {
-                    if (Convert.ToChar(strID.Substring(n, 1)) >= '0' && Convert.ToChar(strTemp.Substring(n, 1)) <= '9')
+                    if (Convert.ToChar(strID.Substring(n, 1)) >= '0' && Convert.ToChar(strID.Substring(n, 1)) <= '9')
                     {
-                        strID1 += strTemp.Substring(n, 1);
+                        strID1 += strID.Substring(n, 1);
                     }
                 }
-                if (strTemp1 != null)
+                if (strCollectionID != null)
                 {
-                    for (int n = 0; n < strTemp1.Length; n++)
+                    for (int n = 0; n < strCollectionID.Length; n++)
                     {
-                        if (Convert.ToChar(strCollectionID.Substring(n, 1)) >= '0' && Convert.ToChar(strTemp1.Substring(n, 1)) <= '9')
+                        if (Convert.ToChar(strCollectionID.Substring(n, 1)) >= '0' && Convert.ToChar(strCollectionID.Substring(n, 1)) <= '9')
                         {
-                            strCollectID += strTemp1.Substring(n, 1);
+                            strCollectID += strCollectionID.Substring(n, 1);
                         }
                     }
                 }
