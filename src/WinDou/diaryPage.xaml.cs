@@ -306,7 +306,7 @@ namespace WinDou.WinDou
          // detail URL. For example, an id ending in "/note/123" with no other digits gives "123".
          foreach (char c in originNoteID)
          {
-            if ((int)c >= '0' && (int)c <= '9')
+            if (c >= '0' && c <= '9')
             {
                noteID += c;
             }
@@ -339,7 +339,7 @@ namespace WinDou.WinDou
          // targets the same note number that the detail page opens.
          foreach (char c in originNoteID)
          {
-            if ((int)c >= '0' && (int)c <= '9')
+            if (c >= '0' && c <= '9')
             {
                noteID += c;
             }

@@ -303,7 +303,7 @@ namespace WinDou.WinDou {
                 // Keeps only the digits of the entry id, so an id like ".../doumail/123" passes
                 // 123. An id with no digits passes an empty doumailID.
                 foreach(char c in id) {
-                    if(Convert.ToChar(c) >= '0' && Convert.ToChar(c) <= '9') {
+                    if(c >= '0' && c <= '9') {
                         doumailID += c;
                     }
                 }
@@ -316,7 +316,7 @@ namespace WinDou.WinDou {
                 string id = doumailOutbox[outBox.SelectedIndex].id;
                 string doumailID = "";
                 foreach(char c in id) {
-                    if(Convert.ToChar(c) >= '0' && Convert.ToChar(c) <= '9') {
+                    if(c >= '0' && c <= '9') {
                         doumailID += c;
                     }
                 }

@@ -257,8 +257,8 @@ namespace WinDou.WinDou
                 // "12345", and passes that as the userid query value.
                 foreach (char item in watchID)
                 {                    
-                    if (Convert.ToChar(item) >= '0'
-                        && Convert.ToChar(item) <= '9')
+                    if (item >= '0'
+                        && item <= '9')
                     {
                         watchIDvalue += item;
                     }

@@ -129,8 +129,8 @@ namespace WinDou.WinDou
                 movieModel1 m = new movieModel1();
                 // id stores the raw link href, not a bare number. The numeric id is pulled out of
                 // it when an item is tapped.
-                m.id = (node1.SelectSingleNode(".//a[@class='nbg']").Attributes["href"].Value).ToString();
-                m.title = (node1.SelectSingleNode(".//a[@class='nbg']").Attributes["title"].Value).ToString();
+                m.id = node1.SelectSingleNode(".//a[@class='nbg']").Attributes["href"].Value;
+                m.title = node1.SelectSingleNode(".//a[@class='nbg']").Attributes["title"].Value;
                 m.image = node1.SelectSingleNode(".//img").Attributes["src"].Value;
                 m.info = node1.SelectSingleNode(".//p[@class='pl']").InnerText;
                 // Rating and vote count are the 2nd and 3rd span under the star block, taken as
@@ -198,25 +198,25 @@ namespace WinDou.WinDou
             this.hyperlinkButton1.Content = node.SelectSingleNode(".//li[2]/div[2]/a").InnerText;
             // The title and link are read from the anchor inside the entry's second div, so
             // whitespace before it does not matter.
-            this.goodlink1 = (node.SelectSingleNode(".//li[2]/div[2]/a").Attributes["href"].Value).ToString();
+            this.goodlink1 = node.SelectSingleNode(".//li[2]/div[2]/a").Attributes["href"].Value;
             this.hyperlinkButton2.Content = node.SelectSingleNode(".//li[3]/div[2]/a").InnerText;
-            this.goodlink2 = (node.SelectSingleNode(".//li[3]/div[2]/a").Attributes["href"].Value).ToString();
+            this.goodlink2 = node.SelectSingleNode(".//li[3]/div[2]/a").Attributes["href"].Value;
             this.hyperlinkButton3.Content = node.SelectSingleNode(".//li[4]/div[2]/a").InnerText;
-            this.goodlink3 = (node.SelectSingleNode(".//li[4]/div[2]/a").Attributes["href"].Value).ToString();
+            this.goodlink3 = node.SelectSingleNode(".//li[4]/div[2]/a").Attributes["href"].Value;
             this.hyperlinkButton4.Content = node.SelectSingleNode(".//li[5]/div[2]/a").InnerText;
-            this.goodlink4 = (node.SelectSingleNode(".//li[5]/div[2]/a").Attributes["href"].Value).ToString();
+            this.goodlink4 = node.SelectSingleNode(".//li[5]/div[2]/a").Attributes["href"].Value;
             this.hyperlinkButton5.Content = node.SelectSingleNode(".//li[6]/div[2]/a").InnerText;
-            this.goodlink5 = (node.SelectSingleNode(".//li[6]/div[2]/a").Attributes["href"].Value).ToString();
+            this.goodlink5 = node.SelectSingleNode(".//li[6]/div[2]/a").Attributes["href"].Value;
             this.hyperlinkButton6.Content = node.SelectSingleNode(".//li[7]/div[2]/a").InnerText;
-            this.goodlink6 = (node.SelectSingleNode(".//li[7]/div[2]/a").Attributes["href"].Value).ToString();
+            this.goodlink6 = node.SelectSingleNode(".//li[7]/div[2]/a").Attributes["href"].Value;
             this.hyperlinkButton7.Content = node.SelectSingleNode(".//li[8]/div[2]/a").InnerText;
-            this.goodlink7 = (node.SelectSingleNode(".//li[8]/div[2]/a").Attributes["href"].Value).ToString();
+            this.goodlink7 = node.SelectSingleNode(".//li[8]/div[2]/a").Attributes["href"].Value;
             this.hyperlinkButton8.Content = node.SelectSingleNode(".//li[9]/div[2]/a").InnerText;
-            this.goodlink8 = (node.SelectSingleNode(".//li[9]/div[2]/a").Attributes["href"].Value).ToString();
+            this.goodlink8 = node.SelectSingleNode(".//li[9]/div[2]/a").Attributes["href"].Value;
             this.hyperlinkButton9.Content = node.SelectSingleNode(".//li[10]/div[2]/a").InnerText;
-            this.goodlink9 = (node.SelectSingleNode(".//li[10]/div[2]/a").Attributes["href"].Value).ToString();
+            this.goodlink9 = node.SelectSingleNode(".//li[10]/div[2]/a").Attributes["href"].Value;
             this.hyperlinkButton10.Content = node.SelectSingleNode(".//li[11]/div[2]/a").InnerText;
-            this.goodlink10 = (node.SelectSingleNode(".//li[11]/div[2]/a").Attributes["href"].Value).ToString();
+            this.goodlink10 = node.SelectSingleNode(".//li[11]/div[2]/a").Attributes["href"].Value;
         }
 
         /// <summary>
@@ -238,36 +238,36 @@ namespace WinDou.WinDou
             // As in the first list, the anchor is selected by path (div[2]/a), so whitespace
             // before it does not matter.
             this.hyperlinkButton11.Content = node.SelectSingleNode(".//li[2]/div[2]/a").InnerText;
-            this.seallink1 = (node.SelectSingleNode(".//li[2]/div[2]/a").Attributes["href"].Value).ToString();
+            this.seallink1 = node.SelectSingleNode(".//li[2]/div[2]/a").Attributes["href"].Value;
             // textBlock22..textBlock31 show the span text of the same li as the button above them,
             // so the ten pairs stay aligned by index.
             this.textBlock22.Text = node.SelectSingleNode(".//li[2]/span").InnerText;
             this.hyperlinkButton12.Content = node.SelectSingleNode(".//li[3]/div[2]/a").InnerText;
-            this.seallink2 = (node.SelectSingleNode(".//li[3]/div[2]/a").Attributes["href"].Value).ToString();
+            this.seallink2 = node.SelectSingleNode(".//li[3]/div[2]/a").Attributes["href"].Value;
             this.textBlock23.Text = node.SelectSingleNode(".//li[3]/span").InnerText;
             this.hyperlinkButton13.Content = node.SelectSingleNode(".//li[4]/div[2]/a").InnerText;
-            this.seallink3 = (node.SelectSingleNode(".//li[4]/div[2]/a").Attributes["href"].Value).ToString();
+            this.seallink3 = node.SelectSingleNode(".//li[4]/div[2]/a").Attributes["href"].Value;
             this.textBlock24.Text = node.SelectSingleNode(".//li[4]/span").InnerText;
             this.hyperlinkButton14.Content = node.SelectSingleNode(".//li[5]/div[2]/a").InnerText;
-            this.seallink4 = (node.SelectSingleNode(".//li[5]/div[2]/a").Attributes["href"].Value).ToString();
+            this.seallink4 = node.SelectSingleNode(".//li[5]/div[2]/a").Attributes["href"].Value;
             this.textBlock25.Text = node.SelectSingleNode(".//li[5]/span").InnerText;
             this.hyperlinkButton15.Content = node.SelectSingleNode(".//li[6]/div[2]/a").InnerText;
-            this.seallink5 = (node.SelectSingleNode(".//li[6]/div[2]/a").Attributes["href"].Value).ToString();
+            this.seallink5 = node.SelectSingleNode(".//li[6]/div[2]/a").Attributes["href"].Value;
             this.textBlock26.Text = node.SelectSingleNode(".//li[6]/span").InnerText;
             this.hyperlinkButton16.Content = node.SelectSingleNode(".//li[7]/div[2]/a").InnerText;
-            this.seallink6 = (node.SelectSingleNode(".//li[7]/div[2]/a").Attributes["href"].Value).ToString();
+            this.seallink6 = node.SelectSingleNode(".//li[7]/div[2]/a").Attributes["href"].Value;
             this.textBlock27.Text = node.SelectSingleNode(".//li[7]/span").InnerText;
             this.hyperlinkButton17.Content = node.SelectSingleNode(".//li[8]/div[2]/a").InnerText;
-            this.seallink7 = (node.SelectSingleNode(".//li[8]/div[2]/a").Attributes["href"].Value).ToString();
+            this.seallink7 = node.SelectSingleNode(".//li[8]/div[2]/a").Attributes["href"].Value;
             this.textBlock28.Text = node.SelectSingleNode(".//li[8]/span").InnerText;
             this.hyperlinkButton18.Content = node.SelectSingleNode(".//li[9]/div[2]/a").InnerText;
-            this.seallink8 = (node.SelectSingleNode(".//li[9]/div[2]/a").Attributes["href"].Value).ToString();
+            this.seallink8 = node.SelectSingleNode(".//li[9]/div[2]/a").Attributes["href"].Value;
             this.textBlock29.Text = node.SelectSingleNode(".//li[9]/span").InnerText;
             this.hyperlinkButton19.Content = node.SelectSingleNode(".//li[10]/div[2]/a").InnerText;
-            this.seallink9 = (node.SelectSingleNode(".//li[10]/div[2]/a").Attributes["href"].Value).ToString();
+            this.seallink9 = node.SelectSingleNode(".//li[10]/div[2]/a").Attributes["href"].Value;
             this.textBlock30.Text = node.SelectSingleNode(".//li[10]/span").InnerText;
             this.hyperlinkButton20.Content = node.SelectSingleNode(".//li[11]/div[2]/a").InnerText;
-            this.seallink10 = (node.SelectSingleNode(".//li[11]/div[2]/a").Attributes["href"].Value).ToString();
+            this.seallink10 = node.SelectSingleNode(".//li[11]/div[2]/a").Attributes["href"].Value;
             this.textBlock31.Text = node.SelectSingleNode(".//li[11]/span").InnerText;
         }
 

@@ -538,7 +538,7 @@ namespace WinDou.WinDou
                 string temp = "";
                 foreach (char c in str)
                 {
-                    if (Convert.ToChar(c) >= '0' && Convert.ToChar(c) <= '9')
+                    if (c >= '0' && c <= '9')
                     {
                         temp = temp + c;
                     }
@@ -563,7 +563,7 @@ namespace WinDou.WinDou
                 {
                     foreach (char c in str2)
                     {
-                        if (Convert.ToChar(c) >= '0' && Convert.ToChar(c) <= '9')
+                        if (c >= '0' && c <= '9')
                         {
                             temp2 = temp2 + c;
                         }
@@ -571,7 +571,7 @@ namespace WinDou.WinDou
                 }
                 foreach (char c in str)
                 {
-                    if (Convert.ToChar(c) >= '0' && Convert.ToChar(c) <= '9')
+                    if (c >= '0' && c <= '9')
                     {
                         temp = temp + c;
                     }

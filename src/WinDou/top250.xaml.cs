@@ -93,10 +93,10 @@ namespace WinDou.WinDou
             foreach (HtmlNode listnode in liNodes)
             {
 
-                global::WinDou.Model.movieModel1 movie = new movieModel1();
+                movieModel1 movie = new movieModel1();
                 // id keeps the full href of the poster link. The numeric movie id is taken out of
                 // it only when a film is tapped.
-                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value.ToString();
+                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value;
                 // ChildNodes[0] must be the img inside the link for src and alt to be present.
                 // Whitespace before the img would make the first child a text node.
                 movie.image = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").ChildNodes[0].Attributes["src"].Value;
@@ -152,8 +152,8 @@ namespace WinDou.WinDou
             foreach (HtmlNode listnode in liNodes)
             {
 
-                global::WinDou.Model.movieModel1 movie = new movieModel1();
-                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value.ToString();
+                movieModel1 movie = new movieModel1();
+                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value;
                 movie.image = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").ChildNodes[0].Attributes["src"].Value;
                 movie.title = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").ChildNodes[0].Attributes["alt"].Value;
                 string info = listnode.SelectSingleNode(".//div[@class='item']/div[@class='info']/div[@class='bd']/p").InnerText;
@@ -193,8 +193,8 @@ namespace WinDou.WinDou
             foreach (HtmlNode listnode in liNodes)
             {
 
-                global::WinDou.Model.movieModel1 movie = new movieModel1();
-                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value.ToString();
+                movieModel1 movie = new movieModel1();
+                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value;
                 movie.image = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").ChildNodes[0].Attributes["src"].Value;
                 movie.title = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").ChildNodes[0].Attributes["alt"].Value;
                 string info = listnode.SelectSingleNode(".//div[@class='item']/div[@class='info']/div[@class='bd']/p").InnerText;
@@ -234,8 +234,8 @@ namespace WinDou.WinDou
             foreach (HtmlNode listnode in liNodes)
             {
 
-                global::WinDou.Model.movieModel1 movie = new movieModel1();
-                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value.ToString();
+                movieModel1 movie = new movieModel1();
+                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value;
                 movie.image = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").ChildNodes[0].Attributes["src"].Value;
                 movie.title = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").ChildNodes[0].Attributes["alt"].Value;
                 string info = listnode.SelectSingleNode(".//div[@class='item']/div[@class='info']/div[@class='bd']/p").InnerText;
@@ -275,8 +275,8 @@ namespace WinDou.WinDou
             foreach (HtmlNode listnode in liNodes)
             {
 
-                global::WinDou.Model.movieModel1 movie = new movieModel1();
-                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value.ToString();
+                movieModel1 movie = new movieModel1();
+                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value;
                 movie.image = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").ChildNodes[0].Attributes["src"].Value;
                 movie.title = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").ChildNodes[0].Attributes["alt"].Value;
                 string info = listnode.SelectSingleNode(".//div[@class='item']/div[@class='info']/div[@class='bd']/p").InnerText;
@@ -316,8 +316,8 @@ namespace WinDou.WinDou
             foreach (HtmlNode listnode in liNodes)
             {
 
-                global::WinDou.Model.movieModel1 movie = new movieModel1();
-                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value.ToString();
+                movieModel1 movie = new movieModel1();
+                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value;
                 movie.image = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").ChildNodes[0].Attributes["src"].Value;
                 movie.title = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").ChildNodes[0].Attributes["alt"].Value;
                 string info = listnode.SelectSingleNode(".//div[@class='item']/div[@class='info']/div[@class='bd']/p").InnerText;
@@ -357,8 +357,8 @@ namespace WinDou.WinDou
             foreach (HtmlNode listnode in liNodes)
             {
 
-                global::WinDou.Model.movieModel1 movie = new movieModel1();
-                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value.ToString();
+                movieModel1 movie = new movieModel1();
+                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value;
                 movie.image = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").ChildNodes[0].Attributes["src"].Value;
                 movie.title = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").ChildNodes[0].Attributes["alt"].Value;
                 string info = listnode.SelectSingleNode(".//div[@class='item']/div[@class='info']/div[@class='bd']/p").InnerText;
@@ -398,8 +398,8 @@ namespace WinDou.WinDou
             foreach (HtmlNode listnode in liNodes)
             {
 
-                global::WinDou.Model.movieModel1 movie = new movieModel1();
-                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value.ToString();
+                movieModel1 movie = new movieModel1();
+                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value;
                 movie.image = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").ChildNodes[0].Attributes["src"].Value;
                 movie.title = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").ChildNodes[0].Attributes["alt"].Value;
                 string info = listnode.SelectSingleNode(".//div[@class='item']/div[@class='info']/div[@class='bd']/p").InnerText;
@@ -439,8 +439,8 @@ namespace WinDou.WinDou
             foreach (HtmlNode listnode in liNodes)
             {
 
-                global::WinDou.Model.movieModel1 movie = new movieModel1();
-                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value.ToString();
+                movieModel1 movie = new movieModel1();
+                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value;
                 movie.image = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").ChildNodes[0].Attributes["src"].Value;
                 movie.title = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").ChildNodes[0].Attributes["alt"].Value;
                 string info = listnode.SelectSingleNode(".//div[@class='item']/div[@class='info']/div[@class='bd']/p").InnerText;
@@ -480,8 +480,8 @@ namespace WinDou.WinDou
             foreach (HtmlNode listnode in liNodes)
             {
 
-                global::WinDou.Model.movieModel1 movie = new movieModel1();
-                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value.ToString();
+                movieModel1 movie = new movieModel1();
+                movie.id = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").Attributes["href"].Value;
                 movie.image = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").ChildNodes[0].Attributes["src"].Value;
                 movie.title = listnode.SelectSingleNode(".//div[@class='item']/div[@class='pic']/a").ChildNodes[0].Attributes["alt"].Value;
                 string info = listnode.SelectSingleNode(".//div[@class='item']/div[@class='info']/div[@class='bd']/p").InnerText;
