@@ -98,16 +98,14 @@ namespace WinDou
                     if (settings.Contains("UserIcon"))
                     {
 
-                        var icon = String.Empty;
                         loginButton.Visibility = System.Windows.Visibility.Collapsed;
                         myDoubanButton.Visibility = System.Windows.Visibility.Visible;
 
-                        BitmapImage img = new BitmapImage();
                         ImageBrush image = new ImageBrush();
                         SingleImageCacher imageCacher = new SingleImageCacher();
                         // The icon is loaded through ImageCacher with the stored icon URL and the
                         // key "icon", then used as the button background.
-                        img = imageCacher.tryGetImageUrl(settings["UserIcon"] as string, "icon");
+                        BitmapImage img = imageCacher.tryGetImageUrl(settings["UserIcon"] as string, "icon");
                         image.ImageSource = img;
                         myDoubanButton.Background = image;
                     }

@@ -150,10 +150,9 @@ namespace WinDou.WinDou
                 // rating labels but leaves the stars unchanged.
                 foreach (XElement innerRating in innerData.Descendants(gd + "rating"))
                 {
-                    string rat = "";
                     rate1TextBlock.Visibility = System.Windows.Visibility.Visible;
                     rateTextBlock.Visibility = System.Windows.Visibility.Visible;
-                    rat = innerRating.Attribute("value").Value;
+                    string rat = innerRating.Attribute("value").Value;
                     if (rat == "1")
                     {
                         rating.Text = "★☆☆☆☆";
@@ -195,7 +194,6 @@ namespace WinDou.WinDou
         private void getMovieDetail()
         {
             OAuthHeader oauth = new OAuthHeader("http://api.douban.com/movie/subject/" + movieID, "GET");
-            OAuthHeader oauth2 = new OAuthHeader("http://api.douban.com" + oauth, "GET");
             RestSharp.RestClient client = new RestSharp.RestClient();
             client.BaseUrl = new Uri("http://api.douban.com");
             var request = new RestRequest("/movie/subject/" + movieID, Method.GET);
@@ -398,8 +396,7 @@ namespace WinDou.WinDou
                 }
                 foreach (XElement innerData2 in innerData.Descendants(gd + "rating"))
                 {
-                    string rating = "";
-                    rating = innerData2.Attribute("value").Value;
+                    string rating = innerData2.Attribute("value").Value;
                     if (rating == "1")
                     {
                         reviewsmodel.rating = "★☆☆☆☆";
@@ -537,10 +534,7 @@ namespace WinDou.WinDou
             if (reviewsListBox.SelectedIndex != -1)
             {
                 string str = this.reviews[reviewsListBox.SelectedIndex].reviewID;
-                string icon = this.reviews[reviewsListBox.SelectedIndex].icon;
                 string title = this.reviews[reviewsListBox.SelectedIndex].title;
-                string rating = this.reviews[reviewsListBox.SelectedIndex].rating;
-                string author = this.reviews[reviewsListBox.SelectedIndex].author;
                 string ID = "";
                 // Only the digits of the self link are kept as the review ID. For example,
                 // ".../review/678" gives "678".

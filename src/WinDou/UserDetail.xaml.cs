@@ -91,7 +91,6 @@ namespace WinDou.WinDou
         void getuserXML()
         {
             string url = "/people/" + userid;
-            OAuthHeader oauth = new OAuthHeader("http://api.douban.com" + url, "GET");
             var client = new RestClient("http://api.douban.com");
 
             var request = new RestRequest(url, Method.GET);
@@ -158,9 +157,6 @@ namespace WinDou.WinDou
         {
 
             string url = "/people/" + userid + "/contacts";
-            // The built OAuthHeader is never attached to the request; paging is carried only by
-            // the two parameters added below.
-            OAuthHeader oauth = new OAuthHeader("http://api.douban.com/" + userid + string.Format("?start-index={0}&max-results=" + watchListMaxresults, watchListStartindex), "GET");
             var client = new RestClient("http://api.douban.com");
             var request = new RestRequest(url, Method.GET);
             request.AddParameter("start-index", watchListStartindex);

@@ -128,7 +128,6 @@ namespace WinDou.WinDou
 
             restClient.ExecuteAsync(restRequest, (response) =>
             {
-                var content = response.Content;
                 ToastPrompt toast = new ToastPrompt()
                 {
                     Message = response.StatusCode == HttpStatusCode.OK ? "删除成功" : "删除失败",

@@ -57,10 +57,7 @@ namespace WinDou.WinDou
 
       protected override void OnNavigatedTo(System.Windows.Navigation.NavigationEventArgs e)
       {
-         bool isAvailable;
-
-
-         isAvailable = System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
+         bool isAvailable = System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
 
          if (isAvailable == true)
          {
@@ -145,8 +142,7 @@ namespace WinDou.WinDou
 
       private void diaryXML(string XMLfile)
       {
-         XDocument doc = new XDocument();
-         doc = System.Xml.Linq.XDocument.Parse(XMLfile);
+         XDocument doc = XDocument.Parse(XMLfile);
 
          XNamespace ns = "http://www.w3.org/2005/Atom";
          XNamespace nsAPP = "http://www.douban.com/xmlns/";
@@ -176,10 +172,8 @@ namespace WinDou.WinDou
             mydiary1.title = entryElement.Element(ns + "title").Value;
             mydiary1.summary = entryElement.Element(ns + "summary").Value;
             String strDate = entryElement.Element(ns + "published").Value;
-            String strdatePart;
-            String strtimePart;
-            strdatePart = "";
-            strtimePart = "";
+            String strdatePart = "";
+            String strtimePart = "";
             // The published value is an ISO 8601 timestamp and must be at least 16 characters. For
             // example, "2011-05-03T14:22:00+08:00" yields "2011-05-03" from indices 0–9 and
             // "14:22" from indices 11–15, shown as "2011-05-03 14:22".
@@ -357,7 +351,6 @@ namespace WinDou.WinDou
 
          client.ExecuteAsync(resq, response =>
          {
-            string str = response.Content;
             if (response.StatusCode == HttpStatusCode.OK)
             {
                mydiary.Remove(dm);

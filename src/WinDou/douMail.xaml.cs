@@ -161,8 +161,7 @@ namespace WinDou.WinDou {
                     // Only an "unread" attribute equal to "true" sets the marker; otherwise unread
                     // stays null and the marker cell is blank.
                     if(attributes.Attribute("name").Value == "unread") {
-                        string xx = attributes.Value;
-                        if(xx == "true") {
+                        if(attributes.Value == "true") {
                             thedoumail.unread = ">";
                         }
                     }

@@ -183,7 +183,6 @@ namespace WinDou.WinDou
                 success.Background = new SolidColorBrush(Colors.Gray);
                 success.FontSize = 20;
 
-                string XMLfile = response.Content;
                 success.Show();
             });
 

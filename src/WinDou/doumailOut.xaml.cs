@@ -143,7 +143,6 @@ namespace WinDou.WinDou
                     Background = new SolidColorBrush(Colors.Gray),
                     FontSize = 20,//字体大小
                 };
-                string nm = response.Content;
                 toast.Show();
             });
             NavigationService.GoBack();

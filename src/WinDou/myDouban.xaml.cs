@@ -140,11 +140,9 @@ namespace WinDou.WinDou
         /// </summary>
         private void Pivot_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var mine = new BitmapImage();
-            var imagebrush = new ImageBrush();
 
             var imageCacher = new SingleImageCacher();
-            mine = imageCacher.tryGetImageUrl(settings["UserIcon"] as string, "icon");
+            var mine = imageCacher.tryGetImageUrl(settings["UserIcon"] as string, "icon");
             image1.Source = mine;
 
             uidTextBlock.Text = settings["uid"] as string;

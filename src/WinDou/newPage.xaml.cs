@@ -156,18 +156,17 @@ namespace WinDou.WinDou
                 string movieid = this.newMovie1[this.newlistBox1.SelectedIndex].id;
                 string movieID = "";
                 string collectionID = "";
-                string str1 = movieid;
                 // This keeps every digit in the href and drops everything else, concatenating
                 // digits from anywhere in the string. For example, ".../subject/1292052/" gives
                 // "1292052", but "a1b2" would give "12". An href with no digits gives an empty
                 // movieID.
-                for (int i = 0; i < str1.Length; i++)
+                for (int i = 0; i < movieid.Length; i++)
                 {
                     // Convert.ToChar on a one-character substring returns that character, so this
                     // is a plain '0'..'9' range test on each position.
-                    if (Convert.ToChar(movieid.Substring(i, 1)) >= '0' && Convert.ToChar(str1.Substring(i, 1)) <= '9')
+                    if (Convert.ToChar(movieid.Substring(i, 1)) >= '0' && Convert.ToChar(movieid.Substring(i, 1)) <= '9')
                     {
-                        movieID += str1.Substring(i, 1);
+                        movieID += movieid.Substring(i, 1);
                     }
                 }
                 // collectionID is always passed empty from this page. The detail page receives

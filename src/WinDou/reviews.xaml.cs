@@ -61,7 +61,7 @@ namespace WinDou.WinDou
             //get the review web page
            var client = new RestClient();
 
-            client.BaseUrl = new Uri(string.Format("http://movie.douban.com"));
+            client.BaseUrl = new Uri("http://movie.douban.com");
             RestRequest request = new RestRequest("/review/" + reviewID + "/");
 
                 client.ExecuteAsync(request, (response) =>
@@ -73,7 +73,6 @@ namespace WinDou.WinDou
                 Regex regex = new Regex("<span property=\"v:summary\">(?<review_title>.*?)</span>.*?<div class=\"piir\">.*?content=\"(?<time>.*?)\".*?<a href=\"(?<author_id>.*?)\">.*?<span property=\"v:reviewer\">(?<name>.*?)</span>.*?<span property=\"v:itemreviewed\">(?<subject_name>.*?)</span>.*?property=\"v:rating\".*?>(?<rating>.*?)</span>.*?<span property=\"v:description\">(?<content>.*?)</span>.*?<div id=\"comments\">");
                 Match match = regex.Match(resultSetted);
 
-                match.ToString();
                 time.Text=match.Groups["time"].ToString();
 
                 string sum = match.Groups["content"].ToString().Replace("<br/>", "\n");

@@ -44,7 +44,6 @@ namespace WinDou.WinDou
             // refill them, so the binding never has to be reset.
             findPeopleListbox.ItemsSource = watch;
             watchedListbox.ItemsSource = movieResult;
-            IsolatedStorageSettings userSettings = IsolatedStorageSettings.ApplicationSettings;  
         }
         /// <summary>
         /// Parses one Atom page of people results, records the total for paging, and appends one
@@ -98,7 +97,6 @@ namespace WinDou.WinDou
         }
         private void searchButton_Click(object sender, RoutedEventArgs e)
         {
-            IsolatedStorageSettings userSettings = IsolatedStorageSettings.ApplicationSettings;  
             Boolean network = NetworkInterface.GetIsNetworkAvailable();
             if (network == true)
             {
@@ -148,8 +146,6 @@ namespace WinDou.WinDou
         private void searchPeople()
         {
             String path = "/people";
-            String url = "http://api.douban.com/people";
-            OAuthHeader header = new OAuthHeader(url + string.Format("?q={0}&start-index={1}&max-results={2}", peopleKeyword, peoplestartIndex, maxResults), "GET");
             var client = new RestClient()
             {
                 BaseUrl = new Uri("http://api.douban.com")
@@ -178,7 +174,6 @@ namespace WinDou.WinDou
         }
         private void verticalScrollBar_ValueChanged(object sender, RoutedEventArgs e)
         {
-            IsolatedStorageSettings userSettings = IsolatedStorageSettings.ApplicationSettings;  
             ScrollBar scrollbar = (ScrollBar)sender;
             var value = scrollbar.GetValue(RangeBase.ValueProperty);
             var max = scrollbar.GetValue(RangeBase.MaximumProperty);
@@ -402,8 +397,6 @@ namespace WinDou.WinDou
         private void searchMovie1()
         {
             String path = "/movie/subjects";
-            String url = "http://api.douban.com" + path;
-            OAuthHeader header = new OAuthHeader(url + string.Format("?q={0}&start-index={1}&max-results={2}", movieKeyword, moviestartIndex, maxResults), "GET");
             var client = new RestClient()
             {
                 BaseUrl = new Uri("http://api.douban.com")
@@ -460,21 +453,18 @@ namespace WinDou.WinDou
                         // holds for title below.
                         foreach (XElement el2 in el.Descendants(atom + "id"))
                         {
-                            String str = el2.Value;
-                            movie.id = str;   
+                            movie.id = el2.Value;   
                         }
                        
                          foreach (XElement el2 in el.Descendants(atom+"title"))
                         {
-                            String str = el2.Value;
-                            movie.title = str;
+                            movie.title = el2.Value;
                         }
                         foreach (XElement el2 in el.Descendants(atom + "link"))
                         {
                             if (el2.Attribute("rel").Value == "image")
                             {
-                                String str2 = el2.Attribute("href").Value;
-                                movie.image = str2;
+                                movie.image = el2.Attribute("href").Value;
                             }
                             // collectionID is assigned only here, so it stays null for entries
                             // without a collection link.

@@ -35,8 +35,7 @@ namespace WinDou.WinDou
             messagePrompt.ActionPopUpButtons.Clear();
             //customisations
             messagePrompt.Background = new SolidColorBrush(Colors.Gray);
-            Button customButton;
-            customButton = new Button { Content = "确定" };
+            Button customButton = new Button { Content = "确定" };
             // Confirming the prompt goes back to the start page. Dismissing it any other way keeps
             // the user here, already logged out.
             customButton.Click += new RoutedEventHandler(customButton_Click);
