@@ -101,8 +101,8 @@ namespace WinDou.WinDou
                 {
                     return;
                 }
-                string restRequest = response.Content;
-                collectionXML(restRequest);
+                string content = response.Content;
+                collectionXML(content);
 
             });
         }
@@ -209,8 +209,8 @@ namespace WinDou.WinDou
                     gProgress.HideProgress();
                     return;
                 }
-                string restRequest = response.Content;                
-                MovieXML(restRequest);
+                string content = response.Content;                
+                MovieXML(content);
 
             });
         }
@@ -352,10 +352,10 @@ namespace WinDou.WinDou
                     loadingReviews = false;
                     return;
                 }
-                string restRequest = response.Content;
+                string content = response.Content;
                 // Results are added to the same collection the list is bound to, so new pages
                 // appear under the earlier ones.
-                reviewsXML(restRequest, reviews);
+                reviewsXML(content, reviews);
                 progressBar2.Visibility = System.Windows.Visibility.Collapsed;
                 loadingReviews = false;
 

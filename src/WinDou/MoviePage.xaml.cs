@@ -232,9 +232,9 @@ namespace WinDou.WinDou
                     loadingWatched = false;
                     return;
                 }
-                string Http = response.Content;
+                string content = response.Content;
 
-                watchMovieXML(Http);
+                watchMovieXML(content);
                 loadingWatched = false;
             });
         }
@@ -245,14 +245,14 @@ namespace WinDou.WinDou
             XDocument xdoc = XDocument.Parse(XMLfile);
             XNamespace nsAtom = "http://www.w3.org/2005/Atom";
             XNamespace ns = "http://www.douban.com/xmlns/";
-            XNamespace nsato = "http://a9.com/-/spec/opensearchrss/1.0/";
+            XNamespace nsOpenSearch = "http://a9.com/-/spec/opensearchrss/1.0/";
             XNamespace gd = "http://schemas.google.com/g/2005";
             foreach (XElement feed in xdoc.Descendants(nsAtom + "feed"))
             {
                 // Each feed must carry an opensearch totalResults element; Element returns null
                 // when it is missing, and .Value then throws. The parsed total bounds paging in
                 // verticalScrollBar_ValueChanged.
-                string totalString = feed.Element(nsato + "totalResults").Value;
+                string totalString = feed.Element(nsOpenSearch + "totalResults").Value;
                 totalWatched = Convert.ToInt32(totalString);
                 // With no results, the loop below adds nothing, so the empty-list text is shown
                 // and the top loading indicators are cleared here.
@@ -419,9 +419,9 @@ namespace WinDou.WinDou
                     loadingWish = false;
                     return;
                 }
-                string Http = response.Content;
+                string content = response.Content;
 
-                wishMovieXML(Http);
+                wishMovieXML(content);
                 loadingWish = false;
             });
         }
@@ -431,11 +431,11 @@ namespace WinDou.WinDou
             XDocument xdoc = XDocument.Parse(XMLfile);
             XNamespace nsAtom = "http://www.w3.org/2005/Atom";
             XNamespace ns = "http://www.douban.com/xmlns/";
-            XNamespace nsato = "http://a9.com/-/spec/opensearchrss/1.0/";
+            XNamespace nsOpenSearch = "http://a9.com/-/spec/opensearchrss/1.0/";
             XNamespace gd = "http://schemas.google.com/g/2005";
             foreach (XElement feed in xdoc.Descendants(nsAtom + "feed"))
             {
-                string totalString = feed.Element(nsato + "totalResults").Value;
+                string totalString = feed.Element(nsOpenSearch + "totalResults").Value;
                 // This total bounds paging in verticalScrollBar_ValueChanged1.
                 totalWish = Convert.ToInt32(totalString);
                 if (totalWish == 0)
@@ -557,9 +557,9 @@ namespace WinDou.WinDou
                     loadingWatching = false;
                     return;
                 }
-                string Http = response.Content;
+                string content = response.Content;
 
-                watchingMovieXML(Http);
+                watchingMovieXML(content);
                 loadingWatching = false;
             });
         }
@@ -569,11 +569,11 @@ namespace WinDou.WinDou
             XDocument xdoc = XDocument.Parse(XMLfile);
             XNamespace nsAtom = "http://www.w3.org/2005/Atom";
             XNamespace ns = "http://www.douban.com/xmlns/";
-            XNamespace nsato = "http://a9.com/-/spec/opensearchrss/1.0/";
+            XNamespace nsOpenSearch = "http://a9.com/-/spec/opensearchrss/1.0/";
             XNamespace gd = "http://schemas.google.com/g/2005";
             foreach (XElement feed in xdoc.Descendants(nsAtom + "feed"))
             {
-                string totalString = feed.Element(nsato + "totalResults").Value;
+                string totalString = feed.Element(nsOpenSearch + "totalResults").Value;
                 // This total bounds paging in verticalScrollBar_ValueChanged2.
                 totalWatching = Convert.ToInt32(totalString);
                 if (totalWatching == 0)

@@ -18,11 +18,11 @@ using WinDou.OAuth;
 namespace WinDou.WinDou {
     public partial class douMail: PhoneApplicationPage {
         /// <summary>
-        /// Page offsets sent as start-index, startIndex for the inbox and startIndex1 for the
+        /// Page offsets sent as start-index, startIndex for the inbox and outboxStartIndex for the
         /// outbox; the first page starts at 1, and each scroll-to-end adds 20.
         /// </summary>
         private int startIndex = 1;
-        private int startIndex1 = 1;
+        private int outboxStartIndex = 1;
         /// <summary>
         /// True while a next page of that box is on its way; its scroll handler does nothing then.
         /// </summary>
@@ -123,13 +123,13 @@ namespace WinDou.WinDou {
             });
         }
         private void getOutbox() {
-            string url = "http://api.douban.com/doumail/outbox?start-index=" + startIndex1 + "&max-results=" + maxResults;
+            string url = "http://api.douban.com/doumail/outbox?start-index=" + outboxStartIndex + "&max-results=" + maxResults;
             OAuthHeader oauth = new OAuthHeader(url, "GET");
             var client = new RestClient();
             client.BaseUrl = new Uri("http://api.douban.com");
             RestRequest request = new RestRequest("/doumail/outbox", Method.GET);
             request.AddHeader("Authorization", oauth.getHeader());
-            request.AddParameter("start-index", startIndex1);
+            request.AddParameter("start-index", outboxStartIndex);
             request.AddParameter("max-results", maxResults);
             // execute the request
             client.ExecuteAsync(request, response => {
@@ -265,7 +265,7 @@ namespace WinDou.WinDou {
                 var doubleMax = (double)max - 1.0;
                 if(doubleValue >= doubleMax && !loadingOutbox) {
                     loadingOutbox = true;
-                    startIndex1 += 20;
+                    outboxStartIndex += 20;
                     getOutbox();
                     progressBar4.Visibility = Visibility.Visible;
                 }

@@ -255,7 +255,7 @@ namespace WinDou.WinDou
                         {
                             moviestartIndex = moviestartIndex + 20;
                             loadingMovies = true;
-                            searchMovie1();
+                            searchMovieUnsigned();
                             progressBar4.Visibility = Visibility.Visible;
                         }
                     }
@@ -338,13 +338,13 @@ namespace WinDou.WinDou
                             movieResult.Clear();
                             LoadingText1.Visibility = Visibility.Visible;
                             progressBar3.Visibility = Visibility.Visible;
-                            searchMovie1();
+                            searchMovieUnsigned();
                         }
                         else
                         {
                             LoadingText1.Visibility = Visibility.Visible;
                             progressBar3.Visibility = Visibility.Visible;
-                            searchMovie1();
+                            searchMovieUnsigned();
                         }
 
                     }
@@ -394,7 +394,7 @@ namespace WinDou.WinDou
             }
     );
         }
-        private void searchMovie1()
+        private void searchMovieUnsigned()
         {
             String path = "/movie/subjects";
             var client = new RestClient()
